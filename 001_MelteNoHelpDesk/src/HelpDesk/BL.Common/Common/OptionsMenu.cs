@@ -1,0 +1,34 @@
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace MelteNo.HelpDesk
+{
+    public class OptionsMenu : INotifyPropertyChanged
+    {
+        public double _opacity;
+        public double Opacity
+        {
+            get
+            {
+                return _opacity;
+            }
+            set
+            {
+                _opacity = value;
+                OnPropertyChanged();
+            }
+        }
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            if (PropertyChanged != null)
+            {
+                var handler = new PropertyChangedEventArgs(propertyName);
+                PropertyChanged(this, handler);
+            }
+        }
+
+        public string Image { get; set; }
+        public string Name { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}

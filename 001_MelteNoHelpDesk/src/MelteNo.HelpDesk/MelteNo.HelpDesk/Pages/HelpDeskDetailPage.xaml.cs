@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MelteNo.HelpDesk.Class;
+using Telerik.XamarinForms.Input.AutoComplete;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Telerik.XamarinForms.DataControls.ListView;
+using MelteNo.HelpDesk.Resx;
+using Plugin.FilePicker;
+
+namespace MelteNo.HelpDesk
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HelpDeskDetailPage : ContentPage
+    {
+        HelpDeskDetailPageModel helpDeskDetailPageModel;
+        HelpdeskResponseBase helpdeskResponseBase;
+        HelpdeskBase glbHelpdeskBase;
+        #region Constructor
+        //Helpdesk Detail Page
+        public HelpDeskDetailPage(HelpdeskBase helpdeskBase, string mode)
+        {
+            try
+            {
+                InitializeComponent();
+             
+                Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
+                helpDeskDetailPageModel = new HelpDeskDetailPageModel(helpdeskBase,mode);
+                glbHelpdeskBase = helpdeskBase;
+                BindingContext = helpDeskDetailPageModel;
+                navigationbar.OptionsCicked += Navigationbar_OptionsCicked;
+
+                navigationbar.BackCicked += Navigationbar_BackCicked;
+                navigationbar.OptionsCicked += Options_Tapped;
+                ucpopup.PopupClicked += OptionShow_PopupClicked;
+                helpDeskDetailPageModel.IsCategorizedVisible = false;
+                if (App.UserMode == "U")
+                {
+                    responseField.BackgroundColor = Xamarin.Forms.Color.FromHex("#D3D3D3");
+                }
+                else
+                {
+                    responseField.BackgroundColor = Xamarin.Forms.Color.FromHex("#FFFFFF");
+                }
+            }
+            catch (Exception ex)
+            {
+                DisplayAlert(AppResources.HelpDesk, ex.Message, AppResources.Ok);
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if (attachpopup.IsVisible)
+            {
+                attachpopup.IsVisible = false;
+                navigationbar.IsEnabled = true;
+            }
+            else if (drawer.IsOpen)
+            {
+                drawer.IsOpen = false;
+            }
+            else
+            {
+                helpDeskDetailPageModel.BackCommand.Execute(null);
+            }
+            return true;
+        }
+        #endregion
+        #region AutoComplete Events
+        //Support Type event
+        private void SupportType_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            try
+            {
+                BaseMaster selectedItem = e.DataItem as BaseMaster;
+                if (selectedItem.DisplayName == "Not Specified")
+                {
+                    helpDeskDetailPageModel.CategoryItems = App.LovCommonDomain?.CategoryMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    helpDeskDetailPageModel.ACSearchCategory = helpDeskDetailPageModel.CategoryItems[0].DisplayName;
+                    helpDeskDetailPageModel.NatureItems = App.LovCommonDomain?.SupportNatureMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    helpDeskDetailPageModel.ACSearchNature = "Not Specified";
+                }
+                else
+                {
+                    helpDeskDetailPageModel.CategoryItems = App.LovCommonDomain?.CategoryMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    category.Text = helpDeskDetailPageModel.ACSearchCategory = string.Empty;
+                    application.Text = helpDeskDetailPageModel.ACApplicationSearchText = string.Empty;
+                    Module.Text = helpDeskDetailPageModel.ACModuleSearchText = string.Empty;
+                    SubCategory.Text = helpDeskDetailPageModel.ACSearchSubCategory = string.Empty;
+                    helpDeskDetailPageModel.NatureItems = App.LovCommonDomain?.SupportNatureMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    helpDeskDetailPageModel.ApplicationTypeItems = App.LovCommonDomain?.ApplicationMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        application.Focus();
+                    });
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //Application event
+        private void Application_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            try
+            {
+                BaseMaster selectedItem = e.DataItem as BaseMaster;
+                helpDeskDetailPageModel.ModuleItems = App.LovCommonDomain?.ModuleMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                Module.Text = helpDeskDetailPageModel.ACModuleSearchText = string.Empty;
+                SubCategory.Text = helpDeskDetailPageModel.ACSearchSubCategory = string.Empty;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Module.Focus();
+                });
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //Module event
+        private void Module_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            try
+            {
+                BaseMaster selectedItem = e.DataItem as BaseMaster;
+                helpDeskDetailPageModel.ProgramItems = App.LovCommonDomain?.ProgramMasterLovDetails?.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                if (helpDeskDetailPageModel.ProgramItems == null)
+                {
+                    helpDeskDetailPageModel.ProgramItems = new List<BaseMaster>();
+                }
+                Program.Text = helpDeskDetailPageModel.ACProgramSearchText = string.Empty;
+                SubCategory.Text = helpDeskDetailPageModel.ACSearchSubCategory = string.Empty;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    category.Focus();
+                });
+            }
+            catch (Exception)
+            {
+            }
+        }
+        //Category event
+        private void Category_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            try
+            {
+                BaseMaster selectedItem = e.DataItem as BaseMaster;
+                if (selectedItem.DisplayName == "Not Specified")
+                {
+                    helpDeskDetailPageModel.SubCategoryItems = App.LovCommonDomain?.SubCategoryMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    helpDeskDetailPageModel.ACSearchSubCategory = helpDeskDetailPageModel.SubCategoryItems[0].DisplayName;
+                    int supportIndex = helpDeskDetailPageModel.ApplicationSupportItems.IndexOf(helpDeskDetailPageModel.ApplicationSupportItems.FirstOrDefault(c => c.DisplayName == helpDeskDetailPageModel.ACSearchSupportType));
+                    helpDeskDetailPageModel.NatureItems = App.LovCommonDomain?.SupportNatureMasterLovDetails.Where(c =>
+                    c.CharValue3 == helpDeskDetailPageModel.SubCategoryItems[0].KeyString && c.CharValue2 == selectedItem.KeyString && c.CharValue1 == helpDeskDetailPageModel.ApplicationSupportItems[supportIndex].KeyString).ToList();
+                    helpDeskDetailPageModel.ACSearchNature = "Not Specified";
+                }
+                else
+                {
+                    int applicationIndex = helpDeskDetailPageModel.ApplicationTypeItems.IndexOf(helpDeskDetailPageModel.ApplicationTypeItems.FirstOrDefault(c => c.DisplayName == helpDeskDetailPageModel.ACApplicationSearchText));
+                    int moduleIndex = helpDeskDetailPageModel.ModuleItems.IndexOf(helpDeskDetailPageModel.ModuleItems.FirstOrDefault(c => c.DisplayName == helpDeskDetailPageModel.ACModuleSearchText));
+                    helpDeskDetailPageModel.SubCategoryItems = App.LovCommonDomain?.SubCategoryMasterLovDetails.Where(c => c.CharValue1 == helpDeskDetailPageModel.ApplicationTypeItems[applicationIndex].KeyString && c.CharValue2 == helpDeskDetailPageModel.ModuleItems[moduleIndex].KeyString && c.CharValue3 == selectedItem.KeyString).ToList();
+                    SubCategory.Text = helpDeskDetailPageModel.ACSearchSubCategory = string.Empty;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        SubCategory.Focus();
+                    });
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        //Subcategory event
+        private void SubCategory_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            try
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Nature.Focus();
+                });
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        //Nature Event
+        private void Nature_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(helpDeskDetailPageModel.ACApplicationSearchText))
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Program.Focus();
+                });
+            }
+        }
+        //Support Group Event
+        private void SupportGroup_SuggestionItemSelected(object sender, SuggestionItemSelectedEventArgs e)
+        {
+            try
+            {
+                try
+                {
+                    BaseMaster selectedItem = e.DataItem as BaseMaster;
+                    helpDeskDetailPageModel.SupportExecutiveItems = App.LovCommonDomain?.SupportGroupExecutiveLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        SupportExecutive.Focus();
+                    });
+                }
+                catch (Exception)
+                {
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        #endregion
+        #region Focused Events
+        //Category focused event
+        private void Category_Focused(object sender, FocusEventArgs e)
+        {
+            category.ShowSuggestions();
+        }
+        //SubCategory focused event
+        private void SubCategory_Focused(object sender, FocusEventArgs e)
+        {
+            category.HideSuggestions();
+            SubCategory.ShowSuggestions();
+        }
+        //Nature Focused Event
+        private void Nature_Focused(object sender, FocusEventArgs e)
+        {
+            SubCategory.HideSuggestions();
+            Nature.ShowSuggestions();
+        }
+        //Application Focused Event
+        private void Application_Focused(object sender, FocusEventArgs e)
+        {
+            Nature.HideSuggestions();
+            application.ShowSuggestions();
+        }
+        //Module Focused Event
+        private void Module_Focused(object sender, FocusEventArgs e)
+        {
+            application.HideSuggestions();
+            Module.ShowSuggestions();
+        }
+        //Program Focused Event
+        private void Program_Focused(object sender, FocusEventArgs e)
+        {
+            Program.ShowSuggestions();
+        }
+        //Support Executive Focused Event
+        private void SupportExecutive_Focused(object sender, FocusEventArgs e)
+        {
+            if (string.IsNullOrEmpty(SupportGroup.Text))
+            {
+                SupportExecutive.HideSuggestions();
+                SupportGroup.ShowSuggestions();
+            }
+            else
+            {
+                SupportExecutive.ShowSuggestions();
+            }
+        }
+        #endregion
+    }
+}
