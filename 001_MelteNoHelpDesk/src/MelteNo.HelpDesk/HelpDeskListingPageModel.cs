@@ -123,6 +123,17 @@ namespace MelteNo.HelpDesk
 
         public bool IsFilterApplied;
 
+        public void SetDefaultForDateRange(ReferenceCodes searchBasedOn)
+        {
+            SelectDateRangeItems.ForEach(c => c.Opacity = 0.4);
+            var index = SelectDateRangeItems.IndexOf(SelectDateRangeItems.FirstOrDefault(c => c.Code == searchBasedOn.Code));
+            if (index != -1)
+            {
+                SelectDateRangeItems[index].Opacity = 1.0;
+                DateRangeSelectedIndex = index;
+            }
+        }
+
         public async void LoadCommonDetails()
         {
             try

@@ -30,6 +30,8 @@ namespace MelteNo.HelpDesk
                 navigationbar.BackCicked += Navigationbar_BackCicked;
 
                 ucpopup.PopupClicked += OptionShow_PopupClicked;
+
+                attachmentItems.ItemTemplate = CreateAttachmentItemTemplate();
             }
             catch (Exception ex)
             {

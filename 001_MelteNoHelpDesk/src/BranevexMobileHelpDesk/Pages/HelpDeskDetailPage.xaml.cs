@@ -13,7 +13,6 @@ using Telerik.XamarinForms.DataControls.ListView;
 
 namespace MelteNo.HelpDesk
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class HelpDeskDetailPage : ContentPage
 	{
 		private DataTemplate CreateAttachmentTemplate()

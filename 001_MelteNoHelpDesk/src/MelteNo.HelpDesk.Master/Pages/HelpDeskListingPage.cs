@@ -39,6 +39,14 @@ namespace MelteNo.HelpDesk
 
                 category.Tokens.CollectionChanged += Category_TokensCollectionChanged;
 
+                helpDeskItems.ItemTemplate = LoadDataTemplate();
+                helpDeskItems.LoadOnDemandItemTemplate = CreateLoadMoreTemplate();
+                dateRangeItems.ItemTemplate = CreateFirstTabTemplate();
+                categorizedItems.ItemTemplate = CreateSecondTabTemplate();
+                notificationItems.ItemTemplate = LoadNotificationPreferenceTemplate();
+                foreach (var tokens in new[] { usertype, category, subCategory, nature, status, severity, occurence, supportgroup, supportexecutive })
+                    tokens.TokenTemplate = CreateDisplayNameTemplate();
+
                 navigationbar.ExitCicked += Navigationbar_ExitCicked;
                 navigationbar.FilterCicked += Navigationbar_FilterCicked;
                 navigationbar.OptionsCicked += Options_Tapped;
@@ -82,7 +90,7 @@ namespace MelteNo.HelpDesk
                             {
                                 if (String.IsNullOrEmpty(helpDeskListingPageModel.TicketSearchText))
                                 {
-                                    await helpDeskListingPageModel.LoadCalls(true);
+                                    await helpDeskListingPageModel.LoadCalls(true, null);
                                 }
                                 else
                                 {
@@ -452,13 +460,13 @@ namespace MelteNo.HelpDesk
                 {
                     foreach (var user in helpDeskListingPageModel.UserType)
                     {
-                        if (selectedUserTypes.Any(c => c.ID == user.ID))
+                        if (selectedUserTypes.Any(c => c.Code == user.Code))
                         { helpDeskListingPageModel.UserSelectedIndex++; usertype.Tokens.Add(user); }
                     }
                 }
 
 
-                var selectedIndex = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Categorized == "Yes" ? 0 : 1;
+                var selectedIndex = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Categorized?.DisplayName == "Yes" ? 0 : 1;
 
                 helpDeskListingPageModel.CategorizedSelectedIndex = selectedIndex;
 
@@ -468,7 +476,7 @@ namespace MelteNo.HelpDesk
                 {
                     foreach (var pro in helpDeskListingPageModel.SupportExecutive)
                     {
-                        if (supexe.Any(c => c.ID == pro.ID))
+                        if (supexe.Any(c => c.Code == pro.Code))
                         { supportexecutive.Tokens.Add(pro); }
                     }
                 }
@@ -478,7 +486,7 @@ namespace MelteNo.HelpDesk
                 {
                     foreach (var pro in helpDeskListingPageModel.SupportGroup)
                     {
-                        if (supgrp.Any(c => c.ID == pro.ID))
+                        if (supgrp.Any(c => c.Code == pro.Code))
                         { supportgroup.Tokens.Add(pro); }
                     }
                 }

@@ -4,80 +4,11 @@ using Telerik.XamarinForms.Primitives;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static MelteNo.HelpDesk.HelpDeskViewModel;
 
 namespace MelteNo.HelpDesk
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class HelpDeskListingPage : ContentPage
 	{
-		#region Constructor(s)
-		/// <summary>
-		/// Constructor for help request page and bind view model based on parameters
-		/// </summary>
-		/// <param name="pageViewModel">help request for details query</param>
-		public HelpDeskListingPage(HelpDeskViewModel pageViewModel)
-		{
-			InitializeComponent();
-#if __IOS__
-            pgrHRListing.IsPullToRefreshEnabled = false;
-#endif
-			All.IsChecked = true;
-			ViewModel = pageViewModel;
-			this.BindingContext = ViewModel;
-			ViewModel.Refresh_HelpRequest.ExecuteAsync(null);
-
-			MessagingCenter.Subscribe<HelpDeskViewModel>(this, Constants.CapturedActivityNotification, (vm) =>
-			{
-				if (pgrHRListing.IsRefreshing == false)
-				{
-					pgrHRListing.IsRefreshing = true;
-				}
-				driver.ItemsSource = null;
-				driver.ItemsSource = ViewModel.ListOfHelpRequests;
-				pgrHRListing.IsRefreshing = false;
-			});
-
-			MessagingCenter.Subscribe<HelpDeskViewModel>(this, Constants.CapturedDeactivityNotification, (vm) =>
-			{
-				if (pgrHRListing.IsRefreshing == false)
-				{
-					pgrHRListing.IsRefreshing = true;
-				}
-				driver.ItemsSource = null;
-				driver.ItemsSource = ViewModel.ListOfHelpRequests;
-				pgrHRListing.IsRefreshing = false;
-			});
-
-			MessagingCenter.Subscribe<HelpDeskViewModel>(this, Constants.OwnerDataAddAndUpdateNotification, (vm) =>
-			{
-				if (pgrHRListing.IsRefreshing == false)
-				{
-					pgrHRListing.IsRefreshing = true;
-				}
-				driver.ItemsSource = null;
-				driver.ItemsSource = ViewModel.ListOfHelpRequests;
-				pgrHRListing.IsRefreshing = false;
-			});
-
-			MessagingCenter.Subscribe<HelpDeskViewModel>(this, Constants.HelpRequestListingAddRequestAndShow, (vm) =>
-			{
-				if (pgrHRListing.IsRefreshing == false)
-				{
-					pgrHRListing.IsRefreshing = true;
-				}
-
-				All.IsChecked = false;
-				All_Latest.IsChecked = false;
-				Posted.IsChecked = true;
-				driver.ItemsSource = null;
-				driver.ItemsSource = ViewModel.ListOfHelpRequests;
-				pgrHRListing.IsRefreshing = false;
-			});
-
-		}
-		#endregion
-
 		#region Data Template(s)
 		/// <summary>
 		/// Item template showing the display name inside a rounded border with a tappable icon

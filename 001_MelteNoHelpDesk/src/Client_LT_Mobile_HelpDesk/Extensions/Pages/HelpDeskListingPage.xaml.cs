@@ -2,7 +2,6 @@ using Plugin.LatestVersion;
 using System;
 using System.Net.Http;
 using MelteNo.HelpDesk.CustomControls;
-using MelteNo.HelpDesk.Extension;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Telerik.XamarinForms.DataControls;

@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelteNo.HelpDesk.Class;
 using Telerik.XamarinForms.Input.AutoComplete;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Telerik.XamarinForms.DataControls.ListView;
 using MelteNo.HelpDesk.Resx;
 using Plugin.FilePicker;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 
 namespace MelteNo.HelpDesk
 {
@@ -32,8 +33,13 @@ namespace MelteNo.HelpDesk
                 navigationbar.OptionsCicked += Navigationbar_OptionsCicked;
 
                 navigationbar.BackCicked += Navigationbar_BackCicked;
-                navigationbar.OptionsCicked += Options_Tapped;
                 ucpopup.PopupClicked += OptionShow_PopupClicked;
+                responseItems.ItemTemplate = new DataTemplate(LoadDataTemplate);
+                initialAttachmentItems.ItemTemplate = CreateAttachmentTemplate();
+                responseAttachmentItems.ItemTemplate = CreateEditableAttachmentTemplate();
+                severityItems.ItemTemplate = CreateCompactPersonItemTemplate();
+                occuranceItems.ItemTemplate = CreateExpandedPersonItemTemplate();
+                SupportExecutive.LoadingTemplate = CreateSearchingTemplate();
                 helpDeskDetailPageModel.IsCategorizedVisible = false;
                 if (App.UserMode == "U")
                 {
@@ -66,6 +72,110 @@ namespace MelteNo.HelpDesk
                 helpDeskDetailPageModel.BackCommand.Execute(null);
             }
             return true;
+        }
+
+        private void Navigationbar_OptionsCicked(object sender, EventArgs e)
+        {
+            ucpopup.OptionsVisible = !ucpopup.OptionsVisible;
+        }
+
+        private void Navigationbar_BackCicked(object sender, EventArgs e)
+        {
+            helpDeskDetailPageModel.BackCommand.Execute(null);
+        }
+
+        private async void OptionShow_PopupClicked(object sender, string e)
+        {
+            try
+            {
+                if (e == "Settings")
+                {
+                    drawer.IsOpen = !drawer.IsOpen;
+                }
+            }
+            catch (Exception ex)
+            {
+                await Global.CommonAlertAsync(ex.Message);
+            }
+        }
+        #endregion
+        #region Response and attachment rows
+        private void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
+        {
+            SKCanvas canvas = args.Surface.Canvas;
+            SKPaint paint = new SKPaint()
+            {
+                Style = SKPaintStyle.Stroke,
+                Color = Color.FromHex("#ACADAF").ToSKColor(),
+                StrokeWidth = 8,
+                PathEffect = SKPathEffect.CreateDash(new float[] { 10, 10 }, 20),
+            };
+            SKPath path = new SKPath();
+            canvas.Clear();
+            path.LineTo(args.Info.Width, args.Info.Height);
+            canvas.DrawPath(path, paint);
+        }
+
+        private void Attachment_Clicked(object sender, EventArgs e)
+        {
+            helpDeskDetailPageModel.IsMediaVisible = true;
+        }
+
+        private void ListResponseReply_Tapped(object sender, EventArgs e)
+        {
+            var response = (HelpdeskResponseBase)((Image)sender).BindingContext;
+            if (response != null)
+            {
+                helpDeskDetailPageModel.ResponseType(response, AppConstants.Reply);
+            }
+        }
+
+        private async void Delete_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                HelpdeskAttachment attachment = (HelpdeskAttachment)((Image)sender).BindingContext;
+                FileAttachment file = helpDeskDetailPageModel.Attachments.FirstOrDefault(c => c.FileUniqueID == attachment.FileUniqueID);
+                if (attachment.Isuploading)
+                {
+                    await Global.CommonAlertAsync(AppResources.FileUploadMessage);
+                }
+                else if (Global.HasConnectivity)
+                {
+                    if (file != null)
+                    {
+                        await App.ServiceManager.DeleteLocalAttachment(new List<FileAttachment>() { file });
+                        helpDeskDetailPageModel.Attachments.Remove(file);
+                    }
+                    helpDeskDetailPageModel.ResponseAttachments.Remove(attachment);
+                    helpDeskDetailPageModel.IsResponseAttachmentVisible = helpDeskDetailPageModel.ResponseAttachments.Count > 0;
+                }
+                else
+                {
+                    await Global.CommonAlertAsync(AppResources.Networkfailedmsg);
+                }
+            }
+            catch (Exception ex)
+            {
+                await Global.CommonAlertAsync(ex.Message);
+            }
+        }
+
+        private async void DownloadAttachment_Tapped(object sender, EventArgs e)
+        {
+            HelpdeskAttachment attachment = (HelpdeskAttachment)((Image)sender).BindingContext;
+            if (attachment.Isuploading)
+            {
+                await Global.CommonAlertAsync(AppResources.FileUploadMessage);
+            }
+            else if (attachment.IsLocalAttachment)
+            {
+                DependencyService.Get<IUtils>().OpenFile(attachment.FilePath);
+            }
+            else
+            {
+                helpDeskDetailPageModel.DownloadAttachment(attachment.Key, attachment.ResponseKey ?? 0);
+            }
         }
         #endregion
         #region AutoComplete Events

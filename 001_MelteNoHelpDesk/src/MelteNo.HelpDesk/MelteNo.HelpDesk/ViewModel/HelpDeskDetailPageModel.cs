@@ -204,70 +204,70 @@ namespace MelteNo.HelpDesk
                         {
                             if (helpdeskDomainresult?.MobileHelpdeskDetails != null)
                             {
-                                this.HelpdeskDateTime = helpdeskDomainresumelteNoHelpdeskDetails[0].HelpdeskDateTime;
-                                if (!string.IsNullOrEmpty(helpdeskDomainresumelteNoHelpdeskDetails[0].LastResponseUserType?.Code))
+                                this.HelpdeskDateTime = helpdeskDomainresult.MobileHelpdeskDetails[0].HelpdeskDateTime;
+                                if (!string.IsNullOrEmpty(helpdeskDomainresult.MobileHelpdeskDetails[0].LastResponseUserType?.Code))
                                 {
-                                    if (helpdeskDomainresumelteNoHelpdeskDetails[0].LastResponseUserType?.Code != AppConstants.N)
+                                    if (helpdeskDomainresult.MobileHelpdeskDetails[0].LastResponseUserType?.Code != AppConstants.N)
                                     {
-                                        this.LastResponseUserType = helpdeskDomainresumelteNoHelpdeskDetails[0].LastResponseUserType.Code == "U" ? AppConstants.UserImage : AppConstants.ExecutiveImage;
+                                        this.LastResponseUserType = helpdeskDomainresult.MobileHelpdeskDetails[0].LastResponseUserType.Code == "U" ? AppConstants.UserImage : AppConstants.ExecutiveImage;
                                     }                                   
                                 }
-                                HelpdeskID = helpdeskDomainresumelteNoHelpdeskDetails[0].HelpdeskID;
-                                ModifiedDateTime = helpdeskDomainresumelteNoHelpdeskDetails[0].SRResponseDate;
-                                CreatedDateTime = helpdeskDomainresumelteNoHelpdeskDetails[0].SRCreatedDate;
-                                StatusImage = helpdeskDomainresumelteNoHelpdeskDetails[0].StatusImage;
+                                HelpdeskID = helpdeskDomainresult.MobileHelpdeskDetails[0].HelpdeskID;
+                                ModifiedDateTime = helpdeskDomainresult.MobileHelpdeskDetails[0].SRResponseDate;
+                                CreatedDateTime = helpdeskDomainresult.MobileHelpdeskDetails[0].SRCreatedDate;
+                                StatusImage = helpdeskDomainresult.MobileHelpdeskDetails[0].StatusImage;
                                 if (App.UserMode == AppConstants.EUserMode)
                                 {
                                     CategorizedHeader = HelpdeskID;
                                 }
 
-                                OldSupportType = ACSearchSupportType = SupportType = helpdeskDomainresumelteNoHelpdeskDetails[0].SupportType.DisplayName;
-                                OldCategory = ACSearchCategory = Category = helpdeskDomainresumelteNoHelpdeskDetails[0].Category.DisplayName;
-                                OldSubCategory = ACSearchSubCategory = SubCategory = helpdeskDomainresumelteNoHelpdeskDetails[0].SubCategory.DisplayName;
-                                OldNature = ACSearchNature = Nature = helpdeskDomainresumelteNoHelpdeskDetails[0].SupportNature.DisplayName;
-                                OldSeverity = ACSearchSeverity = Severity = helpdeskDomainresumelteNoHelpdeskDetails[0].Severity.DisplayName;
-                                if (helpdeskDomainresumelteNoHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityHighKey)
+                                OldSupportType = ACSearchSupportType = SupportType = helpdeskDomainresult.MobileHelpdeskDetails[0].SupportType.DisplayName;
+                                OldCategory = ACSearchCategory = Category = helpdeskDomainresult.MobileHelpdeskDetails[0].Category.DisplayName;
+                                OldSubCategory = ACSearchSubCategory = SubCategory = helpdeskDomainresult.MobileHelpdeskDetails[0].SubCategory.DisplayName;
+                                OldNature = ACSearchNature = Nature = helpdeskDomainresult.MobileHelpdeskDetails[0].SupportNature.DisplayName;
+                                OldSeverity = ACSearchSeverity = Severity = helpdeskDomainresult.MobileHelpdeskDetails[0].Severity.DisplayName;
+                                if (helpdeskDomainresult.MobileHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityHighKey)
                                 {
                                     SeverityImage = AppConstants.SeverityHigh;
                                 }
-                                else if (helpdeskDomainresumelteNoHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityLowKey)
+                                else if (helpdeskDomainresult.MobileHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityLowKey)
                                 {
                                     SeverityImage = AppConstants.SeverityLow;
                                 }
-                                else if (helpdeskDomainresumelteNoHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityMediumKey)
+                                else if (helpdeskDomainresult.MobileHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityMediumKey)
                                 {
                                     SeverityImage = AppConstants.SeverityNormal;
                                 }
-                                else if (helpdeskDomainresumelteNoHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityVeryHighKey)
+                                else if (helpdeskDomainresult.MobileHelpdeskDetails[0].Severity?.Code == AppConstants.SeverityVeryHighKey)
                                 {
                                     SeverityImage = AppConstants.SeverityVeryHigh;
                                 }
-                                Status = helpdeskDomainresumelteNoHelpdeskDetails[0].Status.DisplayName;
-                                OldProgram = ACProgramSearchText = ProgramName = helpdeskDomainresumelteNoHelpdeskDetails[0].Program?.DisplayName;
-                                IsProgramVisible = !string.IsNullOrEmpty(helpdeskDomainresumelteNoHelpdeskDetails[0].Program?.DisplayName);
-                                ShortDescription = helpdeskDomainresumelteNoHelpdeskDetails[0].ShortDescription;
-                                DetailDescription = helpdeskDomainresumelteNoHelpdeskDetails[0].Description;
-                                OldOccurrence = ACOccurrenceSearchText = Occurance = helpdeskDomainresumelteNoHelpdeskDetails[0].Occurrence?.DisplayName;
-                                if (helpdeskDomainresumelteNoHelpdeskDetails[0].Occurrence?.Code == AppConstants.OccuranceFirstKey)
+                                Status = helpdeskDomainresult.MobileHelpdeskDetails[0].Status.DisplayName;
+                                OldProgram = ACProgramSearchText = ProgramName = helpdeskDomainresult.MobileHelpdeskDetails[0].Program?.DisplayName;
+                                IsProgramVisible = !string.IsNullOrEmpty(helpdeskDomainresult.MobileHelpdeskDetails[0].Program?.DisplayName);
+                                ShortDescription = helpdeskDomainresult.MobileHelpdeskDetails[0].ShortDescription;
+                                DetailDescription = helpdeskDomainresult.MobileHelpdeskDetails[0].Description;
+                                OldOccurrence = ACOccurrenceSearchText = Occurance = helpdeskDomainresult.MobileHelpdeskDetails[0].Occurrence?.DisplayName;
+                                if (helpdeskDomainresult.MobileHelpdeskDetails[0].Occurrence?.Code == AppConstants.OccuranceFirstKey)
                                 {
                                     OccuranceImage = AppConstants.OccuranceFirst;
                                 }
-                                else if (helpdeskDomainresumelteNoHelpdeskDetails[0].Occurrence?.Code == AppConstants.OccuranceRepeatKey)
+                                else if (helpdeskDomainresult.MobileHelpdeskDetails[0].Occurrence?.Code == AppConstants.OccuranceRepeatKey)
                                 {
                                     OccuranceImage = AppConstants.OccuranceRepeat;
                                 }
-                                else if (helpdeskDomainresumelteNoHelpdeskDetails[0].Occurrence?.Code == AppConstants.OccuranceSimilarKey)
+                                else if (helpdeskDomainresult.MobileHelpdeskDetails[0].Occurrence?.Code == AppConstants.OccuranceSimilarKey)
                                 {
                                     OccuranceImage = AppConstants.OccuranceSimilar;
                                 }
-                                OldApplication = ACApplicationSearchText = ApplicationText = helpdeskDomainresumelteNoHelpdeskDetails[0].Application?.DisplayName;
-                                IsApplicationVisible = !string.IsNullOrEmpty(helpdeskDomainresumelteNoHelpdeskDetails[0].Application?.DisplayName);
-                                OldModule = ACModuleSearchText = Module = helpdeskDomainresumelteNoHelpdeskDetails[0].Module?.DisplayName;
-                                IsModuleVisible = !string.IsNullOrEmpty(helpdeskDomainresumelteNoHelpdeskDetails[0].Module?.DisplayName);
-                                OldAgency = Agency = helpdeskDomainresumelteNoHelpdeskDetails[0].Agency;
-                                OldRequestBy = ACRequestBySearchText = helpdeskDomainresumelteNoHelpdeskDetails[0].RequestUser.Code;                   
-                                RequestedBy = helpdeskDomainresumelteNoHelpdeskDetails[0].CreatedBy;
-                                SupportExecutive = helpdeskDomainresumelteNoHelpdeskDetails[0].SupportExecutive.Code;
+                                OldApplication = ACApplicationSearchText = ApplicationText = helpdeskDomainresult.MobileHelpdeskDetails[0].Application?.DisplayName;
+                                IsApplicationVisible = !string.IsNullOrEmpty(helpdeskDomainresult.MobileHelpdeskDetails[0].Application?.DisplayName);
+                                OldModule = ACModuleSearchText = Module = helpdeskDomainresult.MobileHelpdeskDetails[0].Module?.DisplayName;
+                                IsModuleVisible = !string.IsNullOrEmpty(helpdeskDomainresult.MobileHelpdeskDetails[0].Module?.DisplayName);
+                                OldAgency = Agency = helpdeskDomainresult.MobileHelpdeskDetails[0].Agency;
+                                OldRequestBy = ACRequestBySearchText = helpdeskDomainresult.MobileHelpdeskDetails[0].RequestUser.Code;                   
+                                RequestedBy = helpdeskDomainresult.MobileHelpdeskDetails[0].CreatedBy;
+                                SupportExecutive = helpdeskDomainresult.MobileHelpdeskDetails[0].SupportExecutive.Code;
                                 glbHelpdeskBase = helpdeskDomainresult?.MobileHelpdeskDetails[0];
                                 return;
                             }

@@ -6,7 +6,7 @@ namespace MelteNo.HelpDesk
 {
 	public partial class HelpDeskListingPage
     {
-        DataTemplate LoadDataTemplate()
+        DataTemplate LoadNotificationPreferenceTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -3,8 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using Com.OneSignal;
-using MelteNo.HelpDesk.PageModels;
-using MelteNo.HelpDesk.Resources.CustomUIModel;
 using MelteNo.HelpDesk.UCControls;
 using Newtonsoft.Json.Linq;
 using Plugin.Permissions.Abstractions;
@@ -17,7 +15,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MelteNo.HelpDesk
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HelpDeskListingPage : ContentPage
     {
         private bool IsReferenceCodeforSearch(ReferenceCodes c) => c.Code == helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam?.SearchBasedOn.Code;

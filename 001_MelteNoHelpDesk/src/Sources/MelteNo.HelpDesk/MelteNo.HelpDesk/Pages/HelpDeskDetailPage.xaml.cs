@@ -2,18 +2,15 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Primitives;
-using MelteNo.HelpDesk.DataContext;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
 using Telerik.XamarinForms.Common.Http;
-using MelteNo.HelpDesk.HttpClass;
 using Newtonsoft.Json;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 
 namespace MelteNo.HelpDesk
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HelpDeskDetailPage : ContentPage
     {
         public HelpDeskDetailPage()

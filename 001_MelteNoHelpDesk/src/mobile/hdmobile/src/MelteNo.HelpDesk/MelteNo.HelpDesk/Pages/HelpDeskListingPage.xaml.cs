@@ -399,14 +399,14 @@ namespace MelteNo.HelpDesk
 
                         foreach (BaseMaster catbaseMaster in this.category.Tokens)
                         {
-                            this.helpDeskListingPageModel.SubCategory.AddRange(App.LovCommonDomain?.SubCategoryMasterLovDetails.Where(c => c.CharValue1 == catbaseMaster.KeyString && c.CharValue2 == this.helpDeskListingPageModel.ApplicationType[applicationindex].KeyString && c.CharValue3 == this.helpDeskListingPageModel.Module[moduleindex].KeyString && c.CharValue4 == catbaseMaster.CharValue1).ToList());
+                            this.helpDeskListingPageModel.SubCategory.AddRange(App.LovCommonDomain?.SubCategoryMasterLovDetails.Where(c => c.CharValue1 == this.helpDeskListingPageModel.ApplicationType[applicationindex].KeyString && c.CharValue2 == this.helpDeskListingPageModel.Module[moduleindex].KeyString && c.CharValue3 == catbaseMaster.KeyString).ToList());
                         }
                     }
                 }
                 else if (e.Action == NotifyCollectionChangedAction.Remove)
                 {
                     var removebaseMasterlist = e.OldItems.Cast<object>().ToList().OfType<BaseMaster>().ToList();
-                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.SubCategory.Where(c => c.CharValue4 == removebaseMasterlist.FirstOrDefault().CharValue1)))
+                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.SubCategory.Where(c => c.CharValue3 == removebaseMasterlist.FirstOrDefault().KeyString)))
                     {
                         this.helpDeskListingPageModel.SubCategory.Remove(basemaster);
                         this.subCategory.Tokens.Remove(basemaster);

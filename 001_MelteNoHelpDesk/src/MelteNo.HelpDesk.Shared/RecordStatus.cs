@@ -1,0 +1,4 @@
+namespace MelteNo.HelpDesk
+{
+    public enum RecordStatus { Unchanged, Added, Modified, Deleted }
+}

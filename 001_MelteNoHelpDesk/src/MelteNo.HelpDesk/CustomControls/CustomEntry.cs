@@ -1,0 +1,9 @@
+using Telerik.XamarinForms.Input;
+
+namespace MelteNo.HelpDesk.CustomControls
+{
+    // The login page's entry: Telerik's RadEntry, which its own platform renderer drew without the native underline.
+    public class CustomEntry : RadEntry
+    {
+    }
+}

@@ -1,0 +1,13 @@
+// The listing page's floating views (total-count badge, new-call button): a view the user can drag on the phone
+// and put back. Dragging is the platform renderer's part; the console screen has no drag, so a view is never
+// moved by it and restoring leaves it where the page's own animations put it.
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace MelteNo.HelpDesk.CustomControls
+{
+    public class DraggableView : ContentView
+    {
+        public ICommand RestorePositionCommand { get; } = new Command(() => { });
+    }
+}

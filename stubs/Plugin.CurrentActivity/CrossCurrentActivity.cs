@@ -1,0 +1,23 @@
+// Stand-in for Plugin.CurrentActivity: the activity in front, set by the app's MainActivity.
+using Android.App;
+using Android.OS;
+
+namespace Plugin.CurrentActivity
+{
+    public interface ICurrentActivity
+    {
+        Activity Activity { get; set; }
+        void Init(Activity activity, Bundle bundle);
+    }
+
+    public static class CrossCurrentActivity
+    {
+        public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
+    }
+
+    class CurrentActivityImplementation : ICurrentActivity
+    {
+        public Activity Activity { get; set; }
+        public void Init(Activity activity, Bundle bundle) { Activity = activity; }
+    }
+}
