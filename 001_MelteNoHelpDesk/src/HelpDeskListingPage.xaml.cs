@@ -295,7 +295,7 @@ namespace MelteNo.HelpDesk
 
         void ClearFilterPreference_Tapped(object sender, EventArgs e)
         {
-            AppendDefaultValues();
+            SaveAndAppendPreference("RESET");
         }
 
         void FromDateSelected(object sender, DateChangedEventArgs e)

@@ -135,7 +135,7 @@ namespace HelpDeskServer
                     return Gzip(Store.PushNotification(Store.UserOf(token), name, Json.Read<PushNotification>(arg)));
                 case "api/cacheservice":
                     Store.UserOf(token);
-                    return name == "RemoveServerCache" ? Gzip(true) : null;
+                    return name == "RemoveServerCache" ? Gzip(Store.RemoveCache(Json.Read<string>(arg))) : null;
                 case "api/usernotificationpreferenceservice":
                     var user = Store.UserOf(token);
                     if (name == "GetUserNotificationPreferenceDetails") return Gzip(Store.GetPreferences(args.Length > 3 && !string.IsNullOrEmpty(args[3]) ? args[3] : user.Code, arg));

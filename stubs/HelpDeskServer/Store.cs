@@ -53,6 +53,8 @@ namespace HelpDeskServer
         public Dictionary<string, (FileAttachment Info, byte[] Bytes)> Uploads = new Dictionary<string, (FileAttachment, byte[])>();
         public Dictionary<string, List<UserNotificationPreference>> Preferences = new Dictionary<string, List<UserNotificationPreference>>();
         public List<PushNotification> Devices = new List<PushNotification>();
+        public const string LovCacheTag = "HELPDESK_LOV";                    // the server cache: tag -> cached answer data
+        public Dictionary<string, object> Cache = new Dictionary<string, object>();
         List<string[]> preferenceSeed;
         decimal lastCall, lastResponse, lastAttachment, lastUpload;
 
@@ -292,10 +294,12 @@ namespace HelpDeskServer
         CommonDomain CommonService(string method, string json)
         {
             var q = Json.Read<CommonDomain>(json) ?? new CommonDomain();
+            // the lists of values are served from the cache under LovCacheTag, filled from the store when missing
+            var lov = (Dictionary<string, List<BaseMaster>>)(Cache.TryGetValue(LovCacheTag, out var cached) ? cached : Cache[LovCacheTag] = Lov.ToDictionary(l => l.Key, l => l.Value.ToList()));
             if (method == "GetUserMasterLovDetails")
-                return Ok(new CommonDomain { UserType = q.UserType, UserMasterLovDetails = Lov["User"].Where(b => string.IsNullOrEmpty(q.UserType) || b.CharValue1 == q.UserType).ToList() });
+                return Ok(new CommonDomain { UserType = q.UserType, UserMasterLovDetails = lov["User"].Where(b => string.IsNullOrEmpty(q.UserType) || b.CharValue1 == q.UserType).ToList() });
             // a list is sent when the caller says it does not have it yet (Has...Lov == false)
-            List<BaseMaster> L(bool? has, string name) => has == false ? Lov[name] : null;
+            List<BaseMaster> L(bool? has, string name) => has == false ? lov[name] : null;
             return Ok(new CommonDomain
             {
                 UserType = q.UserType,
@@ -414,7 +418,8 @@ namespace HelpDeskServer
             {
                 var response = Responses.FirstOrDefault(r => r.Key == rd.Key && (rd.HelpdeskKey == 0 || r.HelpdeskKey == rd.HelpdeskKey));
                 if (response == null || Find(u, response.HelpdeskKey, null) == null) return Fail(new HelpdeskDomain(), "Response not found.");
-                response.ReadStatus = ReadStatus(rd.ReadStatus?.Code ?? "R");
+                // read status is the receiver's: a response written by the reader's own side stays as it is
+                if (response.UserType?.Code != u.Mode) response.ReadStatus = ReadStatus(rd.ReadStatus?.Code ?? "R");
             }
             var m = q.HelpdeskMenuParam;
             if (m?.StatusInfo?.StatusTo?.Code != null)
@@ -459,6 +464,13 @@ namespace HelpDeskServer
             var exec = Lov["SupportGroupExecutive"].FirstOrDefault(e => e.CharValue1 == group?.KeyString);
             if (group == null || exec == null) return Fail(new HelpdeskDomain(), "No support group or executive is set up for this category.");
             return Ok(new HelpdeskDomain { MenuCategoryInfo = new List<MenuCategoryInfo> { new MenuCategoryInfo { SupportGroup = group, SupportExecutive = exec } } });
+        }
+
+        // ---- api/CacheService ----
+        public bool RemoveCache(string tags)
+        {
+            foreach (var tag in (tags ?? string.Empty).Split(',', ';')) Cache.Remove(tag.Trim());
+            return true;
         }
 
         // ---- api/LandingService ----
@@ -508,8 +520,9 @@ namespace HelpDeskServer
                 var p = PreferencesOf(string.IsNullOrEmpty(c.UserCode) ? u.Code : c.UserCode)
                     .FirstOrDefault(x => x.NotificationKey == c.NotificationKey && Eq(x.Application, c.Application) && Eq(x.Module, c.Module));
                 if (p == null) continue;
-                p.IsNotificationEnabled = c.IsNotificationEnabled;
-                p.PushNotificationMobile = c.IsNotificationEnabled ? "E" : "D";
+                // the app toggles PushNotificationMobile (E/D); IsNotificationEnabled is only its display of it
+                p.PushNotificationMobile = c.PushNotificationMobile == "E" ? "E" : "D";
+                p.IsNotificationEnabled = p.PushNotificationMobile == "E";
                 if (!string.IsNullOrEmpty(c.EmailAlertStatus)) p.EmailAlertStatus = c.EmailAlertStatus;
                 p.ModifiedBy = u.Code;
                 p.ModifiedDate = DateTime.Now;

@@ -1,6 +1,7 @@
 // Stand-in for Com.OneSignal (push notifications): this device's player id is made once and kept in the device
-// folder; a notification is the screen's `push KEY=VALUE ...`, or the "onesignalData" extra (a JSON object) of the
-// intent that launched the app, handed to the opened handler when EndInit runs.
+// folder, as is an unsubscription (SetSubscription(false): no more notifications); a notification is the screen's
+// `push KEY=VALUE ...`, or the "onesignalData" extra (a JSON object) of the intent that launched the app, handed to
+// the opened handler when EndInit runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +48,7 @@ namespace Com.OneSignal
         public static IOneSignal Current { get; } = new OneSignal();
 
         Builder builder;
-        bool subscribed = true;
+        static string Unsubscribed => Path.Combine(Screen.DeviceFolder, "onesignal-unsubscribed");
 
         OneSignal() { }
 
@@ -61,11 +62,14 @@ namespace Com.OneSignal
             idsAvailable(File.ReadAllText(file).Trim(), null);
         }
 
-        public void SetSubscription(bool enable) { subscribed = enable; }
+        public void SetSubscription(bool enable)
+        {
+            if (enable) File.Delete(Unsubscribed); else File.WriteAllText(Unsubscribed, "");
+        }
 
         void OnPush(IDictionary<string, object> data)
         {
-            if (subscribed) Deliver(data, true);
+            if (!File.Exists(Unsubscribed)) Deliver(data, true);
         }
 
         void Deliver(IDictionary<string, object> data, bool received)

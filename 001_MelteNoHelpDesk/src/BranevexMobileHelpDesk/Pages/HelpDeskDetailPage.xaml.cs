@@ -24,10 +24,14 @@ namespace MelteNo.HelpDesk
 				var downloadImage = new Image
 				{
 					Source = "ic_download.png",
+					StyleId = "DownloadAttachment_Tapped",
 					Margin = new Thickness(0, 0, 5, 0),
 					VerticalOptions = LayoutOptions.FillAndExpand,
 					HorizontalOptions = LayoutOptions.EndAndExpand
 				};
+				var downloadTap = new TapGestureRecognizer();
+				downloadTap.Tapped += DownloadAttachment_Tapped;
+				downloadImage.GestureRecognizers.Add(downloadTap);
 				Grid.SetRow(downloadImage, 0);
 				Grid.SetColumn(downloadImage, 2);
 				grid.Children.Add(downloadImage);
@@ -64,6 +68,7 @@ namespace MelteNo.HelpDesk
 				var deleteImage = new Image
 				{
 					Source = "ic_delete.png",
+					StyleId = "Delete_Tapped",
 					VerticalOptions = LayoutOptions.FillAndExpand,
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};

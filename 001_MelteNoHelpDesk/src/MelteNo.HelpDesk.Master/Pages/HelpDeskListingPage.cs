@@ -423,7 +423,7 @@ namespace MelteNo.HelpDesk
                 helpDeskListingPageModel.Agency = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Agency;
 
                 if (helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.FromDate.HasValue) helpDeskListingPageModel.FromDate = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.FromDate.Value;
-                else helpDeskListingPageModel.FromDate = DateTime.Now.Date.AddDays(App.Configuration.DateFilterThresholdValue);
+                else helpDeskListingPageModel.FromDate = DateTime.Now.Date.AddDays(-1 * App.Configuration.DateFilterThresholdValue);
 
                 if (helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.ToDate.HasValue) helpDeskListingPageModel.ToDate = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.ToDate.Value;
                 else helpDeskListingPageModel.ToDate = DateTime.Now.Date;
@@ -546,10 +546,6 @@ namespace MelteNo.HelpDesk
             catch (Exception ex)
             {
                 await Global.CommonAlertAsync(ex.Message);
-            }
-            finally
-            {
-                helpDeskListingPageModel.BackCommand.Execute(false);
             }
         }
 

@@ -74,6 +74,7 @@ namespace MelteNo.HelpDesk
                 var deleteImage = new Image
                 {
                     Source = "ic_delete.png",
+                    StyleId = "DeleteLabel_Tapped",
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };

@@ -108,7 +108,7 @@ namespace MelteNo.HelpDesk
                 gridRight.Children.Add(rightBottom, 0, 3);
                 grid.Children.Add(gridRight, 1, 0);
 
-                Image SendReplyIcon = new Image() { Source = "ic_reply.png", VerticalOptions = LayoutOptions.StartAndExpand, HorizontalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 5, 5, 0) };
+                Image SendReplyIcon = new Image() { Source = "ic_reply.png", StyleId = "SRReply_tapped", VerticalOptions = LayoutOptions.StartAndExpand, HorizontalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 5, 5, 0) };
 
                 TapGestureRecognizer replyTap = new TapGestureRecognizer();
                 replyTap.Tapped += SRReply_tapped;

@@ -121,6 +121,15 @@ namespace MelteNo.HelpDesk
             helpDeskDetailPageModel.IsMediaVisible = true;
         }
 
+        private void ResponseItems_ItemTapped(object sender, ItemTapEventArgs e)
+        {
+            helpdeskResponseBase = (HelpdeskResponseBase)e.Item;
+            if (helpdeskResponseBase.ReadStatus?.Code == AppConstants.UnReadCode)
+            {
+                helpDeskDetailPageModel.HelpdeskCategoryUpdate(helpdeskResponseBase);
+            }
+        }
+
         private void ListResponseReply_Tapped(object sender, EventArgs e)
         {
             var response = (HelpdeskResponseBase)((Image)sender).BindingContext;

@@ -210,6 +210,7 @@ namespace MelteNo.HelpDesk
         /// <param name="e"> arguments </param>
         private void Navigationbar_FilterCicked(object sender, EventArgs e)
         {
+            this.ContentPage_Appearing(sender, e);
             this.helpDeskListingPageModel.LoadLovDetails();
 
             if (Preferences.Get("IsFilterPreferenceSaved", string.Empty) == "Y")
@@ -393,9 +394,9 @@ namespace MelteNo.HelpDesk
                 {
                     if (!string.IsNullOrEmpty(this.helpDeskListingPageModel.ApplicationSearchText) && !string.IsNullOrEmpty(this.helpDeskListingPageModel.ModuleSearchText))
                     {
-                        int applicationindex = this.helpDeskListingPageModel.ApplicationType.FindIndex(c => c.Code == this.application.Text);
+                        int applicationindex = this.helpDeskListingPageModel.ApplicationType.FindIndex(this.IsApplicationType);
 
-                        int moduleindex = this.helpDeskListingPageModel.Module.FindIndex(c => c.Code == this.module.Text);
+                        int moduleindex = this.helpDeskListingPageModel.Module.FindIndex(this.IsModuleType);
 
                         foreach (BaseMaster catbaseMaster in this.category.Tokens)
                         {
