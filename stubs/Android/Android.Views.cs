@@ -45,8 +45,7 @@ namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object
     {
-        public Android.Graphics.Color? ColorFilter { get; private set; }
-        public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuff.Mode mode) { ColorFilter = color; }
+        public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuff.Mode mode) { }
     }
 }
 
@@ -70,7 +69,7 @@ namespace Android.Views
     [Flags]
     public enum WindowManagerFlags { TranslucentStatus = 0x04000000, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
 
-    public enum SurfaceOrientation { Rotation0, Rotation90, Rotation180, Rotation270 }
+    public enum SurfaceOrientation { Rotation0, Rotation90, Rotation270 }
 
     public class View : Java.Lang.Object
     {
@@ -92,10 +91,9 @@ namespace Android.Views
     {
         public WindowManagerFlags Flags { get; private set; } = WindowManagerFlags.TranslucentStatus;
         public View DecorView { get; } = new View();
-        public Android.Graphics.Color StatusBarColor { get; private set; }
         public void ClearFlags(WindowManagerFlags flags) { Flags &= ~flags; }
         public void AddFlags(WindowManagerFlags flags) { Flags |= flags; }
-        public void SetStatusBarColor(Android.Graphics.Color color) { StatusBarColor = color; }
+        public void SetStatusBarColor(Android.Graphics.Color color) { }
     }
 
     public class Display : Java.Lang.Object

@@ -21,7 +21,7 @@ namespace Telerik.XamarinForms.Input
     public class RadEntry : View, IScreenView
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(RadEntry), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((RadEntry)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+            propertyChanged: (b, o, n) => ((RadEntry)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)n)));
         public static readonly BindableProperty WatermarkTextProperty = BindableProperty.Create("WatermarkText", typeof(string), typeof(RadEntry), null);
         public static readonly BindableProperty WatermarkTextColorProperty = BindableProperty.Create("WatermarkTextColor", typeof(Color), typeof(RadEntry), Color.Default);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(RadEntry), Color.Default);
@@ -99,7 +99,7 @@ namespace Telerik.XamarinForms.Input
         void OnTextChanged(string oldText, string newText)
         {
             if (IsFocused && !string.IsNullOrEmpty(newText)) _open = true;
-            TextChanged?.Invoke(this, new TextChangedEventArgs(oldText, newText));
+            TextChanged?.Invoke(this, new TextChangedEventArgs(newText));
         }
 
         string ItemText(object item)

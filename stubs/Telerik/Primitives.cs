@@ -17,7 +17,7 @@ namespace Telerik.XamarinForms.Primitives
         public Thickness CornerRadius { get => (Thickness)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
     }
 
-    public enum AnimationType { Animation1, Animation2, Animation3, Animation4, Animation5, Animation6, Animation7, Animation8, Animation9, Animation10, Custom }
+    public enum AnimationType { Animation1, Animation5, Animation7 }
 
     // The screen reads "busy" while IsBusy.
     public class RadBusyIndicator : View, IScreenView
@@ -36,7 +36,7 @@ namespace Telerik.XamarinForms.Primitives
         string IScreenView.ScreenText => IsBusy ? "busy" : null;
     }
 
-    public enum PlacementMode { Relative, Top, Bottom, Left, Right, Center }
+    public enum PlacementMode { Relative, Bottom }
 
     // A popup attached to a view with RadPopup.Popup. It joins that view's children when the view is a layout (so
     // the screen finds it there, and it takes the binding context), else just takes the view as parent; it is

@@ -7,14 +7,13 @@ using System.Reflection;
 
 namespace Xamarin.Forms
 {
-    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+    public enum BindingMode { Default, TwoWay, OneWay }
 
     public sealed class BindableProperty
     {
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
+        public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
 
         public string PropertyName { get; private set; }
@@ -22,15 +21,13 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; private set; }
         public object DefaultValue { get; private set; }
         public BindingMode DefaultBindingMode { get; private set; }
-        public bool IsAttached { get; private set; }
         internal BindingPropertyChangedDelegate Changed;
-        internal BindingPropertyChangingDelegate Changing;
         internal CoerceValueDelegate Coerce;
         internal CreateDefaultValueDelegate DefaultCreator;
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
+            BindingPropertyChangedDelegate propertyChanged = null,
             CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
         {
             if (defaultValue == null && returnType.IsValueType) defaultValue = Activator.CreateInstance(returnType);
@@ -38,19 +35,13 @@ namespace Xamarin.Forms
             {
                 PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType, DefaultValue = defaultValue,
                 DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode,
-                Changed = propertyChanged, Changing = propertyChanging, Coerce = coerceValue, DefaultCreator = defaultValueCreator
+                Changed = propertyChanged, Coerce = coerceValue, DefaultCreator = defaultValueCreator
             };
         }
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-        {
-            var p = Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
-            p.IsAttached = true;
-            return p;
-        }
+            BindingPropertyChangedDelegate propertyChanged = null)
+            => Create(propertyName, returnType, declaringType, defaultValue, propertyChanged: propertyChanged);
 
         // Converts a value (string from XAML, number, ...) to the property type.
         internal object ConvertIn(object value)
@@ -73,13 +64,6 @@ namespace Xamarin.Forms
         public override string ToString() => PropertyName;
     }
 
-    public class PropertyChangingEventArgs : EventArgs
-    {
-        public PropertyChangingEventArgs(string propertyName) { PropertyName = propertyName; }
-        public string PropertyName { get; }
-    }
-    public delegate void PropertyChangingEventHandler(object sender, PropertyChangingEventArgs e);
-
     public abstract class BindableObject : INotifyPropertyChanged
     {
         public static readonly BindableProperty BindingContextProperty = BindableProperty.Create("BindingContext", typeof(object), typeof(BindableObject));
@@ -90,7 +74,6 @@ namespace Xamarin.Forms
         bool _contextSet;
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
         public event EventHandler BindingContextChanged;
 
         public object BindingContext
@@ -111,7 +94,7 @@ namespace Xamarin.Forms
 
         public void SetValue(BindableProperty property, object value)
         {
-            if (_bindings.TryGetValue(property, out var b) && (b.RealMode(property) == BindingMode.OneWay || b.RealMode(property) == BindingMode.OneTime))
+            if (_bindings.TryGetValue(property, out var b) && b.RealMode(property) == BindingMode.OneWay)
                 RemoveBinding(property);
             SetValueCore(property, value, false);
         }
@@ -124,23 +107,11 @@ namespace Xamarin.Forms
             var old = GetValue(property);
             bool had = _values.ContainsKey(property);
             if (had && Equals(old, value)) return;
-            property.Changing?.Invoke(this, old, value);
-            OnPropertyChanging(property.PropertyName);
             _values[property] = value;
             if (Equals(old, value)) return;
             property.Changed?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
             if (!fromBinding && _bindings.TryGetValue(property, out var b)) b.TargetChanged(this, property, value);
-        }
-
-        public void ClearValue(BindableProperty property)
-        {
-            if (!_values.TryGetValue(property, out var old)) return;
-            _values.Remove(property);
-            var now = GetValue(property);
-            if (Equals(old, now)) return;
-            property.Changed?.Invoke(this, old, now);
-            OnPropertyChanged(property.PropertyName);
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -190,16 +161,12 @@ namespace Xamarin.Forms
 
         protected virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
     }
 
     public static class BindableObjectExtensions
     {
-        public static void SetBinding(this BindableObject self, BindableProperty targetProperty, string path, BindingMode mode = BindingMode.Default,
-            IValueConverter converter = null, string stringFormat = null)
-            => self.SetBinding(targetProperty, new Binding(path, mode, converter, null, stringFormat));
+        public static void SetBinding(this BindableObject self, BindableProperty targetProperty, string path)
+            => self.SetBinding(targetProperty, new Binding(path));
     }
 
     public interface IValueConverter
@@ -211,7 +178,6 @@ namespace Xamarin.Forms
     public abstract class BindingBase
     {
         public BindingMode Mode { get; set; }
-        public string StringFormat { get; set; }
         internal BindingMode RealMode(BindableProperty p) => Mode == BindingMode.Default ? p.DefaultBindingMode : Mode;
         internal abstract BindingBase CloneFor();
         internal abstract void Apply(BindableObject target, BindableProperty property);
@@ -222,17 +188,14 @@ namespace Xamarin.Forms
     // A binding to a path of properties on the source (the BindingContext unless Source is set); follows INotifyPropertyChanged.
     public sealed class Binding : BindingBase
     {
-        public const string SelfPath = ".";
         public Binding() { }
-        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null,
-            string stringFormat = null, object source = null)
+        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object source = null)
         {
-            Path = path; Mode = mode; Converter = converter; ConverterParameter = converterParameter; StringFormat = stringFormat; Source = source;
+            Path = path; Mode = mode; Converter = converter; Source = source;
         }
 
         public string Path { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
 
         BindableObject _target;
@@ -240,7 +203,7 @@ namespace Xamarin.Forms
         readonly List<(INotifyPropertyChanged obj, PropertyChangedEventHandler h)> _subs = new List<(INotifyPropertyChanged, PropertyChangedEventHandler)>();
         bool _updating;
 
-        internal override BindingBase CloneFor() => new Binding(Path, Mode, Converter, ConverterParameter, StringFormat, Source);
+        internal override BindingBase CloneFor() => new Binding(Path, Mode, Converter, Source);
 
         string[] Parts => string.IsNullOrWhiteSpace(Path) || Path.Trim() == "." ? new string[0] : Path.Trim().Split('.');
 
@@ -260,7 +223,7 @@ namespace Xamarin.Forms
             for (int i = 0; i < parts.Length; i++)
             {
                 if (cur == null) { ok = false; break; }
-                if (mode != BindingMode.OneTime && cur is INotifyPropertyChanged npc)
+                if (cur is INotifyPropertyChanged npc)
                 {
                     string name = parts[i];
                     PropertyChangedEventHandler h = (s, e) =>
@@ -274,12 +237,10 @@ namespace Xamarin.Forms
                 cur = Read(cur, parts[i], out ok);
                 if (!ok) break;
             }
-            if (mode == BindingMode.OneWayToSource) { TargetChanged(target, property, target.GetValue(property)); return; }
             if (src == null && Source == null && parts.Length > 0) { ok = false; }
             object value = ok ? cur : null;
             if (!ok && src == null) value = null;
-            if (Converter != null) value = Converter.Convert(value, property.ReturnType, ConverterParameter, CultureInfo.CurrentUICulture);
-            if (StringFormat != null && value != null) value = string.Format(CultureInfo.CurrentCulture, StringFormat, value);
+            if (Converter != null) value = Converter.Convert(value, property.ReturnType, null, CultureInfo.CurrentUICulture);
             if (!ok && Converter == null) value = property.DefaultValue;
             _updating = true;
             try { target.SetValueCore(property, value, true); }
@@ -312,7 +273,7 @@ namespace Xamarin.Forms
         internal override void TargetChanged(BindableObject target, BindableProperty property, object value)
         {
             var mode = RealMode(property);
-            if (_updating || (mode != BindingMode.TwoWay && mode != BindingMode.OneWayToSource)) return;
+            if (_updating || mode != BindingMode.TwoWay) return;
             var parts = Parts;
             if (parts.Length == 0) return;
             object cur = SourceObject;
@@ -320,7 +281,7 @@ namespace Xamarin.Forms
             if (cur == null) return;
             var pi = cur.GetType().GetProperty(parts[parts.Length - 1], BindingFlags.Public | BindingFlags.Instance);
             if (pi == null || !pi.CanWrite) return;
-            if (Converter != null) value = Converter.ConvertBack(value, pi.PropertyType, ConverterParameter, CultureInfo.CurrentUICulture);
+            if (Converter != null) value = Converter.ConvertBack(value, pi.PropertyType, null, CultureInfo.CurrentUICulture);
             try
             {
                 var t = Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
@@ -358,7 +319,6 @@ namespace Xamarin.Forms
 
     public abstract class TypeConverter
     {
-        public virtual bool CanConvertFrom(Type sourceType) => sourceType == typeof(string);
         public virtual object ConvertFromInvariantString(string value) => value;
 
         static readonly Dictionary<Type, TypeConverter> _cache = new Dictionary<Type, TypeConverter>();

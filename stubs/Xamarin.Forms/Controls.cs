@@ -2,34 +2,25 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
     public enum TextAlignment { Start, Center, End }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    public enum LineBreakMode { NoWrap, WordWrap, TailTruncation }
+    [Flags] public enum FontAttributes { None = 0, Bold = 1 }
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
-    public enum Aspect { AspectFit, AspectFill, Fill }
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
-    [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
+    public enum Aspect { AspectFit, Fill }
+    public enum ReturnType { Default, Done, Search, Send }
 
     public class Span : Element
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(Span), "");
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(Span), Color.Default);
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(Span), -1d);
-        public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create("FontAttributes", typeof(FontAttributes), typeof(Span), FontAttributes.None);
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create("FontFamily", typeof(string), typeof(Span), null);
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     }
 
     [ContentProperty("Spans")]
@@ -56,7 +47,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create("VerticalTextAlignment", typeof(TextAlignment), typeof(Label), TextAlignment.Start);
         public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create("LineBreakMode", typeof(LineBreakMode), typeof(Label), LineBreakMode.WordWrap);
         public static readonly BindableProperty MaxLinesProperty = BindableProperty.Create("MaxLines", typeof(int), typeof(Label), -1);
-        public static readonly BindableProperty TextDecorationsProperty = BindableProperty.Create("TextDecorations", typeof(TextDecorations), typeof(Label), TextDecorations.None);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
@@ -68,7 +58,6 @@ namespace Xamarin.Forms
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
         public LineBreakMode LineBreakMode { get => (LineBreakMode)GetValue(LineBreakModeProperty); set => SetValue(LineBreakModeProperty, value); }
         public int MaxLines { get => (int)GetValue(MaxLinesProperty); set => SetValue(MaxLinesProperty, value); }
-        public TextDecorations TextDecorations { get => (TextDecorations)GetValue(TextDecorationsProperty); set => SetValue(TextDecorationsProperty, value); }
         internal override IEnumerable<Element> LogicalChildren => FormattedText == null ? base.LogicalChildren : base.LogicalChildren.Append(FormattedText);
     }
 
@@ -80,10 +69,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(Button), null);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(Button), 14d);
-        public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create("FontAttributes", typeof(FontAttributes), typeof(Button), FontAttributes.None);
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create("FontFamily", typeof(string), typeof(Button), null);
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create("BorderColor", typeof(Color), typeof(Button), Color.Default);
-        public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create("BorderWidth", typeof(double), typeof(Button), -1d);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(int), typeof(Button), -1);
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create("ImageSource", typeof(ImageSource), typeof(Button), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Button), default(Thickness));
@@ -93,15 +78,11 @@ namespace Xamarin.Forms
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
-        public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
-        public double BorderWidth { get => (double)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
         public int CornerRadius { get => (int)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
         public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
 
-        public event EventHandler Clicked, Pressed, Released;
+        public event EventHandler Clicked;
 
         void CommandChanged(ICommand o, ICommand n)
         {
@@ -114,8 +95,6 @@ namespace Xamarin.Forms
         public void SendClicked()
         {
             if (!IsEnabled) return;
-            Pressed?.Invoke(this, EventArgs.Empty);
-            Released?.Invoke(this, EventArgs.Empty);
             Clicked?.Invoke(this, EventArgs.Empty);
             if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
         }
@@ -126,25 +105,15 @@ namespace Xamarin.Forms
         public static readonly BindableProperty SourceProperty = BindableProperty.Create("Source", typeof(ImageSource), typeof(ImageButton), null);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(ImageButton), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(ImageButton), null);
-        public static readonly BindableProperty AspectProperty = BindableProperty.Create("Aspect", typeof(Aspect), typeof(ImageButton), Aspect.AspectFit);
-        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(int), typeof(ImageButton), 0);
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create("BorderColor", typeof(Color), typeof(ImageButton), Color.Default);
-        public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create("BorderWidth", typeof(double), typeof(ImageButton), 0d);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(ImageButton), default(Thickness));
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public Aspect Aspect { get => (Aspect)GetValue(AspectProperty); set => SetValue(AspectProperty, value); }
-        public int CornerRadius { get => (int)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
-        public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
-        public double BorderWidth { get => (double)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public event EventHandler Clicked, Pressed, Released;
+        public event EventHandler Clicked;
         public void SendClicked()
         {
             if (!IsEnabled) return;
-            Pressed?.Invoke(this, EventArgs.Empty);
-            Released?.Invoke(this, EventArgs.Empty);
             Clicked?.Invoke(this, EventArgs.Empty);
             if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
         }
@@ -156,31 +125,21 @@ namespace Xamarin.Forms
         public static readonly BindableProperty AspectProperty = BindableProperty.Create("Aspect", typeof(Aspect), typeof(Image), Aspect.AspectFit);
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public Aspect Aspect { get => (Aspect)GetValue(AspectProperty); set => SetValue(AspectProperty, value); }
-        public bool IsLoading => false;
     }
 
     [TypeConverter(typeof(ImageSourceConverter))]
     public abstract class ImageSource : Element
     {
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
-        public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = _ => Task.FromResult(stream()) };
         public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
-        public static ImageSource FromResource(string resource) => new FileImageSource { File = resource };
         public static implicit operator ImageSource(string source) =>
             source == null ? null : Uri.TryCreate(source, UriKind.Absolute, out var u) && u.Scheme.StartsWith("http") ? FromUri(u) : FromFile(source);
-        public virtual bool IsEmpty => false;
     }
     public sealed class FileImageSource : ImageSource
     {
         public string File { get; set; }
-        public override bool IsEmpty => string.IsNullOrEmpty(File);
         public override string ToString() => File;
         public static implicit operator FileImageSource(string file) => new FileImageSource { File = file };
-    }
-    public sealed class StreamImageSource : ImageSource
-    {
-        public Func<CancellationToken, Task<Stream>> Stream { get; set; }
-        public override string ToString() => "(stream)";
     }
     public sealed class UriImageSource : ImageSource
     {
@@ -192,7 +151,7 @@ namespace Xamarin.Forms
         public override object ConvertFromInvariantString(string value) => (ImageSource)value;
     }
 
-    [Flags] public enum KeyboardFlags { None = 0, CapitalizeSentence = 1, Spellcheck = 2, Suggestions = 4, CapitalizeWord = 8, CapitalizeCharacter = 16, CapitalizeNone = 32, All = -1 }
+    [Flags] public enum KeyboardFlags { None = 0, CapitalizeCharacter = 16 }
 
     [TypeConverter(typeof(KeyboardTypeConverter))]
     public class Keyboard
@@ -200,13 +159,6 @@ namespace Xamarin.Forms
         readonly string _name;
         Keyboard(string name) { _name = name; }
         public static Keyboard Default { get; } = new Keyboard("Default");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
-        public static Keyboard Text { get; } = new Keyboard("Text");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
-        public static Keyboard Email { get; } = new Keyboard("Email");
-        public static Keyboard Numeric { get; } = new Keyboard("Numeric");
-        public static Keyboard Telephone { get; } = new Keyboard("Telephone");
-        public static Keyboard Url { get; } = new Keyboard("Url");
         public static Keyboard Create(KeyboardFlags flags) => new Keyboard("Custom " + flags) { Flags = flags };
         public KeyboardFlags Flags { get; private set; }
         public override string ToString() => _name;
@@ -219,58 +171,35 @@ namespace Xamarin.Forms
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
-        public string OldTextValue { get; }
+        public TextChangedEventArgs(string newTextValue) { NewTextValue = newTextValue; }
         public string NewTextValue { get; }
     }
 
     public class InputView : View
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(InputView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+            propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)n)));
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create("Placeholder", typeof(string), typeof(InputView), null);
-        public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create("PlaceholderColor", typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(InputView), Color.Default);
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(InputView), 14d);
-        public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create("FontAttributes", typeof(FontAttributes), typeof(InputView), FontAttributes.None);
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create("FontFamily", typeof(string), typeof(InputView), null);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create("MaxLength", typeof(int), typeof(InputView), int.MaxValue);
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(InputView), Keyboard.Default);
-        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create("IsReadOnly", typeof(bool), typeof(InputView), false);
-        public static readonly BindableProperty IsSpellCheckEnabledProperty = BindableProperty.Create("IsSpellCheckEnabled", typeof(bool), typeof(InputView), true);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
-        public Color PlaceholderColor { get => (Color)GetValue(PlaceholderColorProperty); set => SetValue(PlaceholderColorProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
-        public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
         public Keyboard Keyboard { get => (Keyboard)GetValue(KeyboardProperty); set => SetValue(KeyboardProperty, value); }
-        public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
-        public bool IsSpellCheckEnabled { get => (bool)GetValue(IsSpellCheckEnabledProperty); set => SetValue(IsSpellCheckEnabledProperty, value); }
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler Completed;
-        public void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
     }
 
     public class Entry : InputView
     {
         public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create("IsPassword", typeof(bool), typeof(Entry), false);
-        public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create("HorizontalTextAlignment", typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
         public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create("ReturnType", typeof(ReturnType), typeof(Entry), ReturnType.Default);
         public bool IsPassword { get => (bool)GetValue(IsPasswordProperty); set => SetValue(IsPasswordProperty, value); }
-        public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public ReturnType ReturnType { get => (ReturnType)GetValue(ReturnTypeProperty); set => SetValue(ReturnTypeProperty, value); }
     }
 
-    public enum EditorAutoSizeOption { Disabled, TextChanges }
-    public class Editor : InputView
-    {
-        public static readonly BindableProperty AutoSizeProperty = BindableProperty.Create("AutoSize", typeof(EditorAutoSizeOption), typeof(Editor), EditorAutoSizeOption.Disabled);
-        public EditorAutoSizeOption AutoSize { get => (EditorAutoSizeOption)GetValue(AutoSizeProperty); set => SetValue(AutoSizeProperty, value); }
-    }
+    public class Editor : InputView { }
 
     public class ToggledEventArgs : EventArgs
     {
@@ -283,17 +212,14 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsToggledProperty = BindableProperty.Create("IsToggled", typeof(bool), typeof(Switch), false, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
         public static readonly BindableProperty OnColorProperty = BindableProperty.Create("OnColor", typeof(Color), typeof(Switch), Color.Default);
-        public static readonly BindableProperty ThumbColorProperty = BindableProperty.Create("ThumbColor", typeof(Color), typeof(Switch), Color.Default);
         public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
         public Color OnColor { get => (Color)GetValue(OnColorProperty); set => SetValue(OnColorProperty, value); }
-        public Color ThumbColor { get => (Color)GetValue(ThumbColorProperty); set => SetValue(ThumbColorProperty, value); }
         public event EventHandler<ToggledEventArgs> Toggled;
     }
 
     public class DateChangedEventArgs : EventArgs
     {
-        public DateChangedEventArgs(DateTime oldDate, DateTime newDate) { OldDate = oldDate; NewDate = newDate; }
-        public DateTime OldDate { get; }
+        public DateChangedEventArgs(DateTime newDate) { NewDate = newDate; }
         public DateTime NewDate { get; }
     }
 
@@ -301,18 +227,12 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty DateProperty = BindableProperty.Create("Date", typeof(DateTime), typeof(DatePicker), default(DateTime), BindingMode.TwoWay,
             coerceValue: (b, v) => ((DateTime)v).Date, defaultValueCreator: b => DateTime.Today,
-            propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)));
-        public static readonly BindableProperty MinimumDateProperty = BindableProperty.Create("MinimumDate", typeof(DateTime), typeof(DatePicker), new DateTime(1900, 1, 1));
-        public static readonly BindableProperty MaximumDateProperty = BindableProperty.Create("MaximumDate", typeof(DateTime), typeof(DatePicker), new DateTime(2100, 12, 31));
+            propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)n)));
         public static readonly BindableProperty FormatProperty = BindableProperty.Create("Format", typeof(string), typeof(DatePicker), "d");
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(DatePicker), Color.Default);
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(DatePicker), 14d);
         public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
-        public DateTime MinimumDate { get => (DateTime)GetValue(MinimumDateProperty); set => SetValue(MinimumDateProperty, value); }
-        public DateTime MaximumDate { get => (DateTime)GetValue(MaximumDateProperty); set => SetValue(MaximumDateProperty, value); }
         public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
         public event EventHandler<DateChangedEventArgs> DateSelected;
     }
 
@@ -332,57 +252,32 @@ namespace Xamarin.Forms
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public IList<string> Items { get; } = new List<string>();
-        public BindingBase ItemDisplayBinding { get; set; }
-        public event EventHandler SelectedIndexChanged;
 
         internal IList Choices => ItemsSource ?? (IList)Items;
-        // The text shown for an item: ItemDisplayBinding's path on it, else its ToString().
-        internal string DisplayOf(object item)
-        {
-            if (item != null && ItemDisplayBinding is Binding b && !string.IsNullOrEmpty(b.Path))
-                foreach (var part in b.Path.Split('.')) item = item?.GetType().GetProperty(part)?.GetValue(item);
-            return item?.ToString();
-        }
+        // The text shown for an item: its ToString().
+        internal string DisplayOf(object item) => item?.ToString();
         void IndexChanged()
         {
             var list = Choices;
             SelectedItem = SelectedIndex >= 0 && SelectedIndex < list.Count ? list[SelectedIndex] : null;
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
         }
         void ItemChanged(object item) { SelectedIndex = item == null ? -1 : Choices.IndexOf(item); }
     }
 
-    public class BoxView : View
-    {
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create("Color", typeof(Color), typeof(BoxView), Color.Default);
-        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(CornerRadius), typeof(BoxView), default(CornerRadius));
-        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-        public CornerRadius CornerRadius { get => (CornerRadius)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
-    }
-
-    public interface IGestureRecognizer { }
-    public class GestureRecognizer : Element, IGestureRecognizer { }
+    public class GestureRecognizer : Element { }
 
     public sealed class TapGestureRecognizer : GestureRecognizer
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(TapGestureRecognizer), null);
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create("NumberOfTapsRequired", typeof(int), typeof(TapGestureRecognizer), 1);
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
         public event EventHandler Tapped;
         internal void SendTapped(View sender)
         {
             if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
-            Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));
+            Tapped?.Invoke(sender, EventArgs.Empty);
         }
-    }
-
-    public class TappedEventArgs : EventArgs
-    {
-        public TappedEventArgs(object parameter) { Parameter = parameter; }
-        public object Parameter { get; }
     }
 
     public class DataTemplate
@@ -405,7 +300,6 @@ namespace Xamarin.Forms
         public event EventHandler CanExecuteChanged;
         public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
         public void Execute(object parameter) => _execute(parameter);
-        public void ChangeCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public sealed class Command<T> : Command
@@ -419,10 +313,7 @@ namespace Xamarin.Forms
     public static class ViewExtensions
     {
         static Task<bool> Done() => Task.FromResult(false);
-        public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, object easing = null) { view.Opacity = opacity; return Done(); }
         public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, object easing = null) { view.TranslationX = x; view.TranslationY = y; return Done(); }
-        public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, object easing = null) { view.Scale = scale; return Done(); }
         public static Task<bool> RotateTo(this VisualElement view, double rotation, uint length = 250, object easing = null) { view.Rotation = rotation; return Done(); }
-        public static void CancelAnimations(this VisualElement view) { }
     }
 }

@@ -15,8 +15,6 @@ namespace Xamarin.Forms
         Dictionary<BindableProperty, string> _dynamic;
 
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
-        public string ClassId { get; set; }
 
         public Element Parent
         {
@@ -104,8 +102,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create("WidthRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create("HeightRequest", typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create("MinimumWidthRequest", typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create("MinimumHeightRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create("TranslationX", typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create("TranslationY", typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create("Scale", typeof(double), typeof(VisualElement), 1d);
@@ -121,8 +117,6 @@ namespace Xamarin.Forms
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
-        public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
-        public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
         public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
         public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
         public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
@@ -165,7 +159,7 @@ namespace Xamarin.Forms
         void ApplyStyle(Style style)
         {
             var setters = new List<Setter>();
-            for (var s = style; s != null; s = s.BasedOn) setters.InsertRange(0, s.Setters);
+            if (style != null) setters.AddRange(style.Setters);
             foreach (var st in setters)
             {
                 if (st.Property == null || (IsSet(st.Property) && !_fromStyle.Contains(st.Property))) continue;
@@ -204,7 +198,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create("IsClippedToBounds", typeof(bool), typeof(Layout), false);
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public bool IsClippedToBounds { get => (bool)GetValue(IsClippedToBoundsProperty); set => SetValue(IsClippedToBoundsProperty, value); }
-        public void ForceLayout() { }
     }
 
     [ContentProperty("Children")]
@@ -255,14 +248,8 @@ namespace Xamarin.Forms
         public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create("RowSpacing", typeof(double), typeof(Grid), 6d);
         public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create("ColumnSpacing", typeof(double), typeof(Grid), 6d);
 
-        public static int GetRow(BindableObject b) => (int)b.GetValue(RowProperty);
         public static void SetRow(BindableObject b, int value) => b.SetValue(RowProperty, value);
-        public static int GetColumn(BindableObject b) => (int)b.GetValue(ColumnProperty);
         public static void SetColumn(BindableObject b, int value) => b.SetValue(ColumnProperty, value);
-        public static int GetRowSpan(BindableObject b) => (int)b.GetValue(RowSpanProperty);
-        public static void SetRowSpan(BindableObject b, int value) => b.SetValue(RowSpanProperty, value);
-        public static int GetColumnSpan(BindableObject b) => (int)b.GetValue(ColumnSpanProperty);
-        public static void SetColumnSpan(BindableObject b, int value) => b.SetValue(ColumnSpanProperty, value);
 
         public double RowSpacing { get => (double)GetValue(RowSpacingProperty); set => SetValue(RowSpacingProperty, value); }
         public double ColumnSpacing { get => (double)GetValue(ColumnSpacingProperty); set => SetValue(ColumnSpacingProperty, value); }
@@ -294,10 +281,6 @@ namespace Xamarin.Forms
         {
             Grid.SetColumn(view, left); Grid.SetRow(view, top); children.Add(view);
         }
-        public static void Add(this IList<View> children, View view, int left, int right, int top, int bottom)
-        {
-            Grid.SetColumn(view, left); Grid.SetRow(view, top); Grid.SetColumnSpan(view, right - left); Grid.SetRowSpan(view, bottom - top); children.Add(view);
-        }
     }
 
     [ContentProperty("Content")]
@@ -319,17 +302,7 @@ namespace Xamarin.Forms
         public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
     }
 
-    public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
-
-    public class ScrollView : ContentView
-    {
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create("Orientation", typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
-        public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
-        public System.Threading.Tasks.Task ScrollToAsync(double x, double y, bool animated) => System.Threading.Tasks.Task.CompletedTask;
-        public System.Threading.Tasks.Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => System.Threading.Tasks.Task.CompletedTask;
-    }
-
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
+    public class ScrollView : ContentView { }
 
     public class Setter
     {
@@ -342,8 +315,6 @@ namespace Xamarin.Forms
     {
         public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; }
-        public Style BasedOn { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
     }
 

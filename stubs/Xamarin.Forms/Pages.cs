@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
 
@@ -12,16 +11,12 @@ namespace Xamarin.Forms
     public class Page : VisualElement, IElementConfiguration<Page>
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create("Title", typeof(string), typeof(Page), null);
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create("IsBusy", typeof(bool), typeof(Page), false);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Page), default(Thickness));
         public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create("BackgroundImageSource", typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create("IconImageSource", typeof(ImageSource), typeof(Page), null);
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
-        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
 
         public event EventHandler Appearing, Disappearing;
         internal bool HasAppeared;
@@ -54,14 +49,7 @@ namespace Xamarin.Forms
         public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
             => await Screen.AlertAsync(title, message, accept, cancel) == accept;
 
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            var all = (buttons ?? new string[0]).Concat(new[] { destruction, cancel }).Where(b => b != null).ToArray();
-            return Screen.AlertAsync(title, null, all);
-        }
-
         public IPlatformElementConfiguration<T, Page> On<T>() where T : IConfigPlatform => new PlatformConfig<T, Page>(this);
-        public void ForceLayout() { }
     }
 
     [ContentProperty("Content")]
@@ -75,19 +63,10 @@ namespace Xamarin.Forms
 
     public interface INavigation
     {
-        IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
         Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
         Task<Page> PopAsync(bool animated);
-        Task PopToRootAsync();
-        Task PopToRootAsync(bool animated);
-        Task PushModalAsync(Page page);
-        Task PushModalAsync(Page page, bool animated);
-        Task<Page> PopModalAsync();
-        Task<Page> PopModalAsync(bool animated);
-        void InsertPageBefore(Page page, Page before);
         void RemovePage(Page page);
     }
 
@@ -107,51 +86,23 @@ namespace Xamarin.Forms
                     ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
             }
         }
-        public IReadOnlyList<Page> NavigationStack => (_owner is Page || _owner.Parent != null) && TryNav(out var n) ? n.Stack.ToList() : new List<Page>();
-        bool TryNav(out NavigationPage n) { try { n = Nav; return true; } catch (InvalidOperationException) { n = null; return false; } }
-        public IReadOnlyList<Page> ModalStack => Application.Current?.Modals.ToList() ?? new List<Page>();
         public Task PushAsync(Page page) => Nav.PushAsync(page);
         public Task PushAsync(Page page, bool animated) => Nav.PushAsync(page);
         public Task<Page> PopAsync() => Nav.PopAsync();
         public Task<Page> PopAsync(bool animated) => Nav.PopAsync();
-        public Task PopToRootAsync() => Nav.PopToRootAsync();
-        public Task PopToRootAsync(bool animated) => Nav.PopToRootAsync();
-        public Task PushModalAsync(Page page) => Application.Current.PushModal(page);
-        public Task PushModalAsync(Page page, bool animated) => Application.Current.PushModal(page);
-        public Task<Page> PopModalAsync() => Application.Current.PopModal();
-        public Task<Page> PopModalAsync(bool animated) => Application.Current.PopModal();
-        public void InsertPageBefore(Page page, Page before) => Nav.InsertPageBefore(page, before);
         public void RemovePage(Page page) => Nav.RemovePage(page);
-    }
-
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(Page page) { Page = page; }
-        public Page Page { get; }
     }
 
     public class NavigationPage : Page
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage), Color.Default);
-
-        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
-        public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(BindableObject page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(BindableObject page, bool value) => page.SetValue(HasBackButtonProperty, value);
-        public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
-        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
 
         internal readonly List<Page> Stack = new List<Page>();
         public NavigationPage() { }
         public NavigationPage(Page root) { Stack.Add(root); Adopt(root); }
 
         public Page CurrentPage => Stack.LastOrDefault();
-        public Page RootPage => Stack.FirstOrDefault();
         public int StackDepth => Stack.Count;
-        public event EventHandler<NavigationEventArgs> Pushed, Popped, PoppedToRoot;
         internal override IEnumerable<Element> LogicalChildren => Stack.ToList();
 
         public Task PushAsync(Page page) => PushAsync(page, true);
@@ -161,7 +112,6 @@ namespace Xamarin.Forms
             Stack.Add(page);
             Adopt(page);
             if (HasAppeared) { old?.SendDisappearing(); page.SendAppearing(); }
-            Pushed?.Invoke(this, new NavigationEventArgs(page));
             return Task.CompletedTask;
         }
 
@@ -173,27 +123,7 @@ namespace Xamarin.Forms
             Stack.RemoveAt(Stack.Count - 1);
             if (HasAppeared) { top.SendDisappearing(); CurrentPage.SendAppearing(); }
             top.Parent = null;
-            Popped?.Invoke(this, new NavigationEventArgs(top));
             return Task.FromResult(top);
-        }
-
-        public Task PopToRootAsync() => PopToRootAsync(true);
-        public Task PopToRootAsync(bool animated)
-        {
-            if (Stack.Count <= 1) return Task.CompletedTask;
-            var top = CurrentPage;
-            var removed = Stack.Skip(1).ToList();
-            Stack.RemoveRange(1, Stack.Count - 1);
-            if (HasAppeared) { top.SendDisappearing(); CurrentPage.SendAppearing(); }
-            foreach (var p in removed) p.Parent = null;
-            PoppedToRoot?.Invoke(this, new NavigationEventArgs(RootPage));
-            return Task.CompletedTask;
-        }
-
-        public void InsertPageBefore(Page page, Page before)
-        {
-            Stack.Insert(Stack.IndexOf(before), page);
-            Adopt(page);
         }
 
         public void RemovePage(Page page)
@@ -239,7 +169,6 @@ namespace Xamarin.Forms
         public ResourceDictionary Resources { get => _resources ??= new ResourceDictionary(); set => _resources = value; }
         internal ResourceDictionary ResourcesIfAny => _resources;
         public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
-        public Task SavePropertiesAsync() => Task.CompletedTask;
         public INavigation Navigation => new NavigationProxy(MainPage ?? (Element)this);
         internal override IEnumerable<Element> LogicalChildren => _mainPage == null ? Enumerable.Empty<Element>() : new Element[] { _mainPage };
 
@@ -264,15 +193,6 @@ namespace Xamarin.Forms
             }
         }
 
-        internal Task PushModal(Page page)
-        {
-            var old = Modals.LastOrDefault() ?? MainPage;
-            Modals.Add(page);
-            Adopt(page);
-            if (Shown) { old?.SendDisappearing(); page.SendAppearing(); }
-            return Task.CompletedTask;
-        }
-
         internal Task<Page> PopModal()
         {
             var top = Modals.LastOrDefault();
@@ -284,40 +204,20 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
+    public enum TargetIdiom { Phone, Tablet }
 
     public static class Device
     {
         public const string iOS = "iOS";
         public const string Android = "Android";
-        public const string UWP = "UWP";
         public static string RuntimePlatform => Android;
         public static TargetIdiom Idiom => TargetIdiom.Phone;
-        public static bool IsInvokeRequired => !Screen.OnMainThread;
 
         public static void BeginInvokeOnMainThread(Action action) => Screen.Post(action);
 
         internal static void BeginInvokeOnMainThreadIfNeeded(Action action)
         {
             if (Screen.OnMainThread) action(); else Screen.Post(action);
-        }
-
-        public static Task InvokeOnMainThreadAsync(Action action)
-        {
-            var tcs = new TaskCompletionSource<bool>();
-            Screen.Post(() => { try { action(); tcs.SetResult(true); } catch (Exception e) { tcs.SetException(e); } });
-            return tcs.Task;
-        }
-
-        // Calls back on the main loop every interval while the callback returns true.
-        public static void StartTimer(TimeSpan interval, Func<bool> callback)
-        {
-            Timer timer = null;
-            timer = new Timer(_ => Screen.Post(() =>
-            {
-                if (callback()) timer.Change(interval, Timeout.InfiniteTimeSpan);
-                else timer.Dispose();
-            }), null, interval, Timeout.InfiniteTimeSpan);
         }
 
         public static double GetNamedSize(NamedSize size, Type targetElementType)
@@ -336,8 +236,6 @@ namespace Xamarin.Forms
                 default: return 14;
             }
         }
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
-        public static double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => GetNamedSize(size, targetElementType);
     }
 
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
@@ -347,8 +245,6 @@ namespace Xamarin.Forms
         internal Type Implementor { get; }
     }
 
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
-
     // Finds implementations named by [assembly: Dependency(typeof(X))] in the loaded assemblies (scanned when asked).
     public static class DependencyService
     {
@@ -356,24 +252,19 @@ namespace Xamarin.Forms
         static readonly HashSet<Assembly> _scanned = new HashSet<Assembly>();
         static readonly Dictionary<Type, object> _instances = new Dictionary<Type, object>();
 
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
             lock (_types)
             {
-                if (fetchTarget == DependencyFetchTarget.GlobalInstance && _instances.TryGetValue(typeof(T), out var known)) return (T)known;
+                if (_instances.TryGetValue(typeof(T), out var known)) return (T)known;
                 var impl = Find(typeof(T));
                 if (impl == null) { Scan(); impl = Find(typeof(T)); }
                 if (impl == null) return null;
-                if (fetchTarget == DependencyFetchTarget.NewInstance) return (T)Activator.CreateInstance(impl);
                 var inst = (T)Activator.CreateInstance(impl);
                 _instances[typeof(T)] = inst;
                 return inst;
             }
         }
-
-        public static void Register<T>() where T : class { lock (_types) _types.Insert(0, typeof(T)); }
-        public static void Register<T, TImpl>() where T : class where TImpl : class, T { lock (_types) _types.Insert(0, typeof(TImpl)); }
-        public static void RegisterSingleton<T>(T instance) where T : class { lock (_types) _instances[typeof(T)] = instance; }
 
         static Type Find(Type t) => _types.FirstOrDefault(t.IsAssignableFrom);
 
@@ -428,5 +319,5 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
 
 namespace Xamarin.Forms.Internals
 {
-    public enum DeviceOrientation { Portrait, Landscape, PortraitUp, PortraitDown, LandscapeLeft, LandscapeRight, Other }
+    public enum DeviceOrientation { Portrait, Landscape }
 }

@@ -22,7 +22,6 @@ namespace Xamarin.Forms
         public static Color FromRgb(int r, int g, int b) => new Color(r / 255.0, g / 255.0, b / 255.0);
         public static Color FromRgb(double r, double g, double b) => new Color(r, g, b);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
-        public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
         public static Color FromHex(string hex)
         {
             var h = hex.Trim().TrimStart('#');
@@ -31,8 +30,6 @@ namespace Xamarin.Forms
             uint v = uint.Parse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
             return new Color(((v >> 16) & 255) / 255.0, ((v >> 8) & 255) / 255.0, (v & 255) / 255.0, (v >> 24) / 255.0);
         }
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
-        public Color WithAlpha(double alpha) => new Color(R, G, B, alpha);
         public string ToHex() => IsDefault ? "Default" : $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
         public override string ToString() => ToHex();
         public override bool Equals(object obj) => obj is Color c && c._set == _set && c.R == R && c.G == G && c.B == B && c.A == A;
@@ -46,16 +43,8 @@ namespace Xamarin.Forms
         public static readonly Color White = FromHex("#FFFFFF");
         public static readonly Color Black = FromHex("#000000");
         public static readonly Color Red = FromHex("#FF0000");
-        public static readonly Color Green = FromHex("#008000");
-        public static readonly Color Blue = FromHex("#0000FF");
-        public static readonly Color Gray = FromHex("#808080");
         public static readonly Color LightGray = FromHex("#D3D3D3");
-        public static readonly Color DarkGray = FromHex("#A9A9A9");
         public static readonly Color DarkBlue = FromHex("#00008B");
-        public static readonly Color Yellow = FromHex("#FFFF00");
-        public static readonly Color Orange = FromHex("#FFA500");
-        public static readonly Color Silver = FromHex("#C0C0C0");
-        public static readonly Color LightBlue = FromHex("#ADD8E6");
     }
 
     public sealed class ColorTypeConverter : TypeConverter
@@ -88,8 +77,6 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
         public override string ToString() => $"{Left},{Top},{Right},{Bottom}";
     }
@@ -133,7 +120,6 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
         public bool IsStar => GridUnitType == GridUnitType.Star;
         public bool IsAuto => GridUnitType == GridUnitType.Auto;
         public static GridLength Auto => new GridLength(1, GridUnitType.Auto);

@@ -10,19 +10,5 @@ namespace Xamarin.Forms.Internals
         {
             foreach (T item in enumeration) action(item);
         }
-
-        public static int IndexOf<T>(this IEnumerable<T> enumerable, T item)
-        {
-            int i = 0;
-            foreach (T element in enumerable) { if (Equals(element, item)) return i; i++; }
-            return -1;
-        }
-
-        public static int IndexOf<T>(this IEnumerable<T> enumerable, Func<T, bool> predicate)
-        {
-            int i = 0;
-            foreach (T element in enumerable) { if (predicate(element)) return i; i++; }
-            return -1;
-        }
     }
 }

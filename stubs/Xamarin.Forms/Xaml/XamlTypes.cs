@@ -13,19 +13,12 @@ namespace Xamarin.Forms.Xaml
         new T ProvideValue(IServiceProvider serviceProvider);
     }
 
-    public interface IProvideValueTarget
-    {
-        object TargetObject { get; }
-        object TargetProperty { get; }
-    }
-
-    public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
     public sealed class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { XamlCompilationOptions = xamlCompilationOptions; }
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { }
     }
 
     public class XamlParseException : Exception
@@ -45,13 +38,11 @@ namespace Xamarin.Forms.Xaml
         }
     }
 
-    // What the loader hands to ProvideValue: the target being set and the loader (for resource lookup).
-    internal sealed class XamlServiceProvider : IServiceProvider, IProvideValueTarget
+    // What the loader hands to ProvideValue: the loader (for resource lookup).
+    internal sealed class XamlServiceProvider : IServiceProvider
     {
-        internal XamlServiceProvider(XamlLoader loader, object target, object property) { Loader = loader; TargetObject = target; TargetProperty = property; }
+        internal XamlServiceProvider(XamlLoader loader) { Loader = loader; }
         internal XamlLoader Loader { get; }
-        public object TargetObject { get; }
-        public object TargetProperty { get; }
         public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
     }
 }

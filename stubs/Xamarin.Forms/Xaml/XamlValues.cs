@@ -105,7 +105,7 @@ namespace Xamarin.Forms.Xaml
                     ?? type.GetProperties().Single(p => p.CanWrite).Name);
                 SetMember(o, key, a.Value is Markup mm ? Eval(mm, o, key) : a.Value);
             }
-            return o is IMarkupExtension mx ? mx.ProvideValue(new XamlServiceProvider(this, target, prop)) : o;
+            return o is IMarkupExtension mx ? mx.ProvideValue(new XamlServiceProvider(this)) : o;
         }
 
         object Pick(Markup m, string want, object target, string prop)
