@@ -21,21 +21,6 @@ namespace Telerik.XamarinForms
         }
     }
 
-    static class Touch
-    {
-        // A person cannot type into or pick in a disabled field: the screen says so.
-        internal static bool Refused(VisualElement view)
-        {
-            for (Element e = view; e != null; e = e.Parent)
-                if (e is VisualElement ve && !ve.IsEnabled)
-                {
-                    Screen.Print($"?? \"{view.StyleId ?? view.GetType().Name}\" is disabled");
-                    return true;
-                }
-            return false;
-        }
-    }
-
     static class Realize
     {
         // A view made from the template (a ListViewTemplateCell's View, or a view); without one, the item's text.

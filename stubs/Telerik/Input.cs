@@ -47,7 +47,6 @@ namespace Telerik.XamarinForms.Input
 
         bool IScreenView.ScreenType(string text)
         {
-            if (Touch.Refused(this)) return true;
             Focus();
             Text = text;
             Unfocus();
@@ -185,7 +184,6 @@ namespace Telerik.XamarinForms.Input
 
         bool IScreenView.ScreenType(string text)
         {
-            if (Touch.Refused(this)) return true;
             Focus();
             Text = text;
             Unfocus();
@@ -194,7 +192,6 @@ namespace Telerik.XamarinForms.Input
 
         bool IScreenView.ScreenPick(string text)
         {
-            if (Touch.Refused(this)) return true;
             Focus();
             var item = Match(text);
             if (item == null)

@@ -247,7 +247,7 @@ namespace Xamarin.Forms.Internals
                     {
                         var (r, text) = SplitRef(rest);
                         var e = Find(page, r);
-                        if (e == null) return;
+                        if (e == null || Disabled(e, r)) return;
                         if (e is IScreenView sv && sv.ScreenType(text)) return;
                         if (!(e is InputView iv)) { Print($"?? \"{r}\" is not a text field"); return; }
                         iv.Focus(); iv.Text = text; iv.Unfocus();
@@ -257,7 +257,7 @@ namespace Xamarin.Forms.Internals
                     {
                         var (r, text) = SplitRef(rest);
                         var e = Find(page, r);
-                        if (e == null) return;
+                        if (e == null || Disabled(e, r)) return;
                         if (e is IScreenView sv && sv.ScreenPick(text)) return;
                         if (e is DatePicker dp)
                         {
@@ -279,9 +279,9 @@ namespace Xamarin.Forms.Internals
                 case "toggle":
                     {
                         var e = Find(page, Unquote(rest));
-                        if (e == null) return;
+                        if (e == null || Disabled(e, Unquote(rest))) return;
                         if (e is IScreenView sv && sv.ScreenToggle()) return;
-                        if (e is Switch s) { if (s.IsEnabled) s.IsToggled = !s.IsToggled; else Print($"?? \"{rest}\" is disabled"); return; }
+                        if (e is Switch s) { s.IsToggled = !s.IsToggled; return; }
                         Print($"?? \"{rest}\" is not a switch");
                         return;
                     }
@@ -368,10 +368,17 @@ namespace Xamarin.Forms.Internals
             if (e != null) Tap(e, r);
         }
 
-        static void Tap(Element target, string r)
+        // A person cannot touch a disabled element (or one inside a disabled layout): the screen says so.
+        static bool Disabled(Element target, string r)
         {
             for (var e = target; e != null; e = e.Parent)
-                if (e is VisualElement ve && !ve.IsEnabled) { Print($"?? \"{r}\" is disabled"); return; }
+                if (e is VisualElement ve && !ve.IsEnabled) { Print($"?? \"{r}\" is disabled"); return true; }
+            return false;
+        }
+
+        static void Tap(Element target, string r)
+        {
+            if (Disabled(target, r)) return;
             for (var e = target; e != null && !(e is Page); e = e.Parent)
             {
                 if (e is IScreenView sv && sv.ScreenTap()) return;
