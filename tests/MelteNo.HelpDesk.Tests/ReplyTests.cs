@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using HelpDeskServer;
 using MelteNo.HelpDesk.Resx;
 using Xamarin.Essentials;
@@ -88,6 +89,25 @@ namespace MelteNo.HelpDesk.Tests
             var reply = Store.Responses.Last();
             Assert.Equal((call.Key, "It failed again tonight"), (reply.HelpdeskKey, reply.Description));
             Assert.Equal("run.txt", Store.Attachments.Single(a => a.ResponseKey == reply.Key).FileName);
+        }
+
+        [Fact]
+        public void ReplyIconOfAResponseShowsItsFilesAndTiesTheReplyToIt()
+        {
+            var call = Call("HD1028");
+            var oldest = Store.Responses.Where(r => r.HelpdeskKey == call.Key).OrderBy(r => r.ResponseDate).First();
+            var file = Store.Attachments.Single(a => a.ResponseKey == oldest.Key);
+            Find(call.HelpdeskID);
+            Phone.Do("tap helpDeskItems 1");
+
+            Assert.Contains($"[1] {file.FileName}", Phone.Do("tap ListResponseReply_Tapped 3", "show"));   // row 3: the oldest response
+            var opened = Regex.Match(Phone.Do("tap DownloadAttachment_Tapped"), @"OPEN (.+) \(text/plain\)");
+            Assert.Equal(file.AttachmentContent, System.IO.File.ReadAllBytes(opened.Groups[1].Value));
+
+            Phone.Do("type responseDetail The battery report is attached", $"tap {AppResources.Ok}");
+            var reply = Store.Responses.Last();
+            Assert.Equal((call.Key, oldest.Key), (reply.HelpdeskKey, reply.OldResponseKey));
+            Assert.Contains($"[1] {reply.ResponseDateTimeString} | User", Phone.Do("answer OK", "show"));
         }
 
         [Fact]

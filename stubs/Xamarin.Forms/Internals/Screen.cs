@@ -357,12 +357,15 @@ namespace Xamarin.Forms.Internals
             int sp = rest.LastIndexOf(' ');
             if (sp > 0 && int.TryParse(rest.Substring(sp + 1), out int n))
             {
-                var list = FindQuiet(page, Unquote(rest.Substring(0, sp)));
+                var name = Unquote(rest.Substring(0, sp));
+                var list = FindQuiet(page, name);
                 if (list is IScreenView lv)
                 {
                     if (!lv.ScreenTapItem(n)) Print($"?? no item {n} in \"{rest.Substring(0, sp)}\"");
                     return;
                 }
+                // REF N, REF not a list: the Nth element of that name (the icon of row N)
+                if (list != null && FindQuiet(page, name, n) is Element nth) { Tap(nth, rest); return; }
             }
             var e = Find(page, r);
             if (e != null) Tap(e, r);
@@ -441,12 +444,13 @@ namespace Xamarin.Forms.Internals
         static string HintOf(Element e) =>
             e is InputView iv && !string.IsNullOrEmpty(iv.Placeholder) ? iv.Placeholder : e is Picker p && !string.IsNullOrEmpty(p.Title) ? p.Title : null;
 
-        static Element FindQuiet(Element root, string r)
+        static Element FindQuiet(Element root, string r, int nth = 1)
         {
             if (root == null || string.IsNullOrEmpty(r)) return null;
             _itemOf.Clear();
             var all = Walk(root).ToList();
             var name = r.TrimStart('#');
+            if (nth > 1) return all.Where(e => e.StyleId == name).ElementAtOrDefault(nth - 1);
             return all.FirstOrDefault(e => e.StyleId == name)
                 ?? all.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), r, StringComparison.OrdinalIgnoreCase) && !(e is Image))
                 ?? all.FirstOrDefault(e => string.Equals(HintOf(e)?.Trim(), r, StringComparison.OrdinalIgnoreCase));

@@ -81,6 +81,7 @@ namespace MelteNo.HelpDesk
 				var downloadImage = new Image
 				{
 					Source = "ic_download.png",
+					StyleId = "DownloadAttachment_Tapped",
 					VerticalOptions = LayoutOptions.FillAndExpand,
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};

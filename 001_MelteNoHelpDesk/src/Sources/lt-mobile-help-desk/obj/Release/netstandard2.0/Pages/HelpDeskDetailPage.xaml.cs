@@ -206,6 +206,7 @@ namespace MelteNo.HelpDesk
             var replyImage = new Image
             {
                 Source = "ic_reply.png",
+                StyleId = "ListResponseReply_Tapped",
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 Margin = new Thickness(0, 5, 5, 0)
