@@ -1,5 +1,6 @@
-// Stand-in for Xamarin.Android's Android.Content, Android.Content.PM, Android.Net.Uri and AndroidX.Core.Content:
-// contexts, intents (an opened file is shown on the screen), the installed package's facts from its manifest.
+// Stand-in for Xamarin.Android's Android.Content, Android.Content.PM, Android.Net.Uri, Android.Provider.Settings and
+// AndroidX.Core.Content: contexts, intents (an opened file is shown on the screen), the installed package's facts from
+// its manifest, and the device's ANDROID_ID, made once and kept in the device folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,7 @@ namespace Android.Content
         public virtual string PackageName => ApplicationContext.PackageName;
         public virtual PM.PackageManager PackageManager => ApplicationContext.PackageManager;
         public virtual Java.Lang.Object GetSystemService(string name) => ApplicationContext.GetSystemService(name);
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
 
         // The system resolves the intent: a chooser is answered with its target, a file view opens on the screen.
         public virtual void StartActivity(Intent intent)
@@ -51,6 +53,8 @@ namespace Android.Content
         public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser) { Target = target };
     }
 
+    public class ContentResolver : Java.Lang.Object { }
+
     public class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which) { Which = which; }
@@ -74,6 +78,25 @@ namespace Android.Content.PM
         internal PackageManager(PackageInfo installed) { this.installed = installed; }
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) =>
             packageName == installed.PackageName ? installed : throw new InvalidOperationException("Package not installed: " + packageName);
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            public static string GetString(Android.Content.ContentResolver resolver, string name)
+            {
+                var file = Path.Combine(Screen.DeviceFolder, name);
+                if (!File.Exists(file))
+                    File.WriteAllText(file, Guid.NewGuid().ToString("N").Substring(0, 16));
+                return File.ReadAllText(file).Trim();
+            }
+        }
     }
 }
 

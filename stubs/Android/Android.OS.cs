@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android's Android.OS: the build facts of this stand-in phone and its external storage,
+// Stand-in for Xamarin.Android's Android.OS: the build version of this stand-in phone and its external storage,
 // a folder "storage" in the device folder.
 using System;
 using System.IO;
@@ -12,18 +12,6 @@ namespace Android.OS
 
     public static class Build
     {
-        // A serial number made once for this device and kept in the device folder.
-        public static string Serial
-        {
-            get
-            {
-                var file = Path.Combine(Screen.DeviceFolder, "serial");
-                if (!System.IO.File.Exists(file))
-                    System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant());
-                return System.IO.File.ReadAllText(file).Trim();
-            }
-        }
-
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;

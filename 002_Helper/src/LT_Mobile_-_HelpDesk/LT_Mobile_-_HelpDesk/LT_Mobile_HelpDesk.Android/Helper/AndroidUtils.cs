@@ -151,7 +151,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
 
         public string GetDeviceId()
         {
-            return Android.OS.Build.Serial;
+            return Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
         }
 
         public Dictionary<string, int> Screenresolution()
