@@ -190,6 +190,7 @@ namespace MelteNo.HelpDesk
             }
             catch (Exception ex)
             {
+                helpDeskListingPageModel.ShowBusyIndicator(false);
                 await Global.CommonAlertAsync(ex.Message);
             }
         }

@@ -383,7 +383,7 @@ namespace MelteNo.HelpDesk
             try
             {
                 var httpClientHandler = new HttpClientHandler();
-                httpClient = new HttpClient(httpClientHandler);
+                using var httpClient = new HttpClient(httpClientHandler);
                 httpClient.Timeout = TimeSpan.FromSeconds(360);
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
@@ -392,7 +392,7 @@ namespace MelteNo.HelpDesk
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("token", header);
 
                 var content = new StringContent(bodyData, Encoding.UTF8, "application/json");
-                HttpResponseMessage response = await httpClient.PostAsync(uri, content);
+                using HttpResponseMessage response = await httpClient.PostAsync(uri, content);
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
@@ -420,7 +420,7 @@ namespace MelteNo.HelpDesk
                 {
                     AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate
                 };
-                httpClient = new HttpClient(httpClientHandler);
+                using var httpClient = new HttpClient(httpClientHandler);
                 httpClient.Timeout = TimeSpan.FromSeconds(180);
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
                 BaseAddress = App.UserMode == "U" ? App.Configuration.UserBaseAddress : App.Configuration.ExecutiveBaseAddress;
@@ -428,7 +428,7 @@ namespace MelteNo.HelpDesk
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("token", header);
 
                 var content = new StringContent(bodyData, Encoding.UTF8, "application/json");
-                HttpResponseMessage response = httpClient.PostAsync(uri, content).Result;
+                using HttpResponseMessage response = await httpClient.PostAsync(uri, content);
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
@@ -453,13 +453,13 @@ namespace MelteNo.HelpDesk
             {
                 var httpClientHandler = new HttpClientHandler();
 
-                httpClient = new HttpClient(httpClientHandler);
+                using var httpClient = new HttpClient(httpClientHandler);
                 httpClient.Timeout = TimeSpan.FromSeconds(180);
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
                 BaseAddress = App.UserMode == "U" ? App.Configuration.UserBaseAddress : App.Configuration.ExecutiveBaseAddress;
                 var uri = BaseAddress + bodyData;
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("token", header);
-                HttpResponseMessage response = httpClient.GetAsync(uri).Result;
+                using HttpResponseMessage response = await httpClient.GetAsync(uri);
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
@@ -485,14 +485,14 @@ namespace MelteNo.HelpDesk
             {
                 var httpClientHandler = new HttpClientHandler();
 
-                httpClient = new HttpClient(httpClientHandler);
+                using var httpClient = new HttpClient(httpClientHandler);
                 httpClient.Timeout = TimeSpan.FromSeconds(180);
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
                 BaseAddress = App.UserMode == "U" ? App.Configuration.UserBaseAddress : App.Configuration.ExecutiveBaseAddress;
                 var uri = BaseAddress + functionName;
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("token", header);
                 var content = new StringContent(bodyData, Encoding.UTF8, "application/json");
-                HttpResponseMessage response = httpClient.PutAsync(uri, content).Result;
+                using HttpResponseMessage response = await httpClient.PutAsync(uri, content);
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     using (var stream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))

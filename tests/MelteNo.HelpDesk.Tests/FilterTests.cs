@@ -56,6 +56,9 @@ namespace MelteNo.HelpDesk.Tests
             Assert.Contains(AppResources.Program + " - " + AppResources.Required, Apply("answer OK", "type ticketID ",
                 "pick supportType Application Support", "pick application Billing", "pick module Invoices", "pick program Invoice Entry", "pick module Payments"));
             Assert.Contains(AppResources.RequestBy + " - " + AppResources.Required, Apply("answer OK", $"tap {TokenRemove}"));
+            // a filter that fails its checks leaves the applied one: Cancel puts that back
+            Assert.DoesNotContain("ALERT", Phone.Do("answer OK", "tap filter", "tap " + AppResources.Cancel));
+            Assert.Contains($"DatePicker #fromDate {Day(-days)}", Phone.Do("tap filter", "show"));
         }
 
         [Fact]
@@ -73,6 +76,15 @@ namespace MelteNo.HelpDesk.Tests
             Phone.Do("tap " + AppResources.ClearPreference);
             Assert.Equal("N", Preferences.Get("IsFilterPreferenceSaved", string.Empty));
             Assert.Contains("HD1030", Phone.Start());
+        }
+
+        [Fact]
+        public void FilterPreferenceSavedByAnotherUserLeavesTheDefaultListing()
+        {
+            Phone.SignIn();
+            Phone.Do("tap filter", "pick severity High", "tap " + AppResources.SavePreference, "tap options", "tap " + AppResources.Logout);
+
+            Assert.Contains(" HD1029 |", Phone.Do("type ent_Username USER2", "type ent_Password Passw0rd2", "tap Login", "show")); // USER2's newest call
         }
 
         [Fact]

@@ -51,6 +51,8 @@ namespace MelteNo.HelpDesk.Tests
             Assert.Contains("#category " + Offers("Category", b => b.CharValue1 == "ST1"), Phone.Do("pick module Invoices", "show"));
             Assert.Contains("#subCategory " + Offers("SubCategory", b => b.CharValue1 == "AP1" && b.CharValue2 == "MD1" && b.CharValue3 == "CA1"), Phone.Do("pick category Error", "show"));
             Assert.Contains("#program " + Offers("Program", b => b.CharValue1 == "MD1"), Phone.Do("pick subCategory Screen error", "tap program", "show"));
+            // a category picked with the module cleared offers no sub categories of the one before
+            Assert.Contains("#subCategory v (no suggestions)", Phone.Do("type module ", "pick category Question", "show"));
         }
 
         [Fact]

@@ -46,25 +46,21 @@ namespace MelteNo.HelpDesk
         {
             try
             {
+                using (StreamReader stream = new StreamReader(typeof(Global).GetTypeInfo().Assembly.GetManifestResourceStream("MelteNo.HelpDesk.Config.xml")))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(Config));
+                    App.Configuration = (Config)serializer.Deserialize(stream);
+                }
+
                 PermissionStatus status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
                 if (status != PermissionStatus.Granted)
                 {
                     var results = await CrossPermissions.Current.RequestPermissionsAsync(new[] { Permission.Storage });
                     status = results[Permission.Storage];
                 }
-
-                if (status == PermissionStatus.Granted)
-                {
-                    using (StreamReader stream = new StreamReader(typeof(Global).GetTypeInfo().Assembly.GetManifestResourceStream("MelteNo.HelpDesk.Config.xml")))
-                    {
-                        XmlSerializer serializer = new XmlSerializer(typeof(Config));
-                        App.Configuration = (Config)serializer.Deserialize(stream);
-                    }
-                }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw ex;
             }
         }
 

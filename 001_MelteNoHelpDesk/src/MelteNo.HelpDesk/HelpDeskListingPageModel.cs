@@ -107,11 +107,14 @@ namespace MelteNo.HelpDesk
                 }
                 else
                 {
-                    if (helpdeskData.Messages.Count > 0 && helpdeskData.Messages[0].Information == "N")
+                    if (helpdeskData?.Messages?.Count > 0 && helpdeskData.Messages[0].Information == "N")
                     {
-                        await Global.CommonAlertAsync(helpdeskData.Messages[1].Information);
+                        await Global.CommonAlertAsync(Global.ValidateErrorString(helpdeskData.Messages));
                     }
-                    await Global.CommonAlertAsync(AppResources.NoRecordMsg);
+                    else
+                    {
+                        await Global.CommonAlertAsync(AppResources.NoRecordMsg);
+                    }
                 }
             }
             else
@@ -211,6 +214,10 @@ namespace MelteNo.HelpDesk
                                         }
 
                                         await LoadCalls(false, helpdeskDomainGlobal);
+                                    }
+                                    else
+                                    {
+                                        await LoadCalls(true, null);
                                     }
                                 }
                                 else

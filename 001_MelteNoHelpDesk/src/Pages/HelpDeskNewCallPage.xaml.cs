@@ -226,7 +226,7 @@ namespace MelteNo.HelpDesk
                 {
                     int applicationIndex = helpDeskNewCallPageModel.ApplicationType.IndexOf(helpDeskNewCallPageModel.ApplicationType.FirstOrDefault(c => c.DisplayName == helpDeskNewCallPageModel.ApplicationString));
                     int moduleIndex = helpDeskNewCallPageModel.Module.IndexOf(helpDeskNewCallPageModel.Module.FirstOrDefault(c => c.DisplayName == helpDeskNewCallPageModel.ModuleString));
-                    helpDeskNewCallPageModel.SubCategory = App.LovCommonDomain?.SubCategoryMasterLovDetails?.Where(c => c.CharValue1 == helpDeskNewCallPageModel.ApplicationType[applicationIndex].KeyString && c.CharValue2 == helpDeskNewCallPageModel.Module[moduleIndex].KeyString && c.CharValue3 == objBasemaster.KeyString).ToList();
+                    helpDeskNewCallPageModel.SubCategory = App.LovCommonDomain?.SubCategoryMasterLovDetails?.Where(c => c.CharValue1 == helpDeskNewCallPageModel.ApplicationType.ElementAtOrDefault(applicationIndex)?.KeyString && c.CharValue2 == helpDeskNewCallPageModel.Module.ElementAtOrDefault(moduleIndex)?.KeyString && c.CharValue3 == objBasemaster.KeyString).ToList();
                     subCategory.Text = helpDeskNewCallPageModel.SubCategoryString=string.Empty;
 
                     Device.BeginInvokeOnMainThread(() =>

@@ -205,8 +205,8 @@ namespace MelteNo.HelpDesk
 
         private async Task<bool> FilteredItems()
         {
-            helpDeskListingPageModel.helpdeskDomainGlobal = new HelpdeskDomain();
-            helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam = new HelpdeskRequestParam();
+            var helpdeskDomain = new HelpdeskDomain();
+            helpdeskDomain.HelpdeskRequestParam = new HelpdeskRequestParam();
 
 
             if ((helpDeskListingPageModel.ToDate.Date - helpDeskListingPageModel.FromDate.Date).Days > App.Configuration.DateFilterThresholdValue)
@@ -217,8 +217,8 @@ namespace MelteNo.HelpDesk
             
             if (helpDeskListingPageModel.FromDate <= helpDeskListingPageModel.ToDate)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.FromDate = helpDeskListingPageModel.FromDate.Date;
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.ToDate = helpDeskListingPageModel.ToDate.Date;
+                helpdeskDomain.HelpdeskRequestParam.FromDate = helpDeskListingPageModel.FromDate.Date;
+                helpdeskDomain.HelpdeskRequestParam.ToDate = helpDeskListingPageModel.ToDate.Date;
             }
             else
             {
@@ -230,7 +230,7 @@ namespace MelteNo.HelpDesk
             if (!string.IsNullOrEmpty(helpDeskListingPageModel.SearchSupportType))
             {
                 int foundIndex = helpDeskListingPageModel.ApplicationSupport.FindIndex(c => c.DisplayName == helpDeskListingPageModel.SearchSupportType);
-                if (foundIndex != -1 ){ helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.SupportType = helpDeskListingPageModel.ApplicationSupport[foundIndex]; }
+                if (foundIndex != -1 ){ helpdeskDomain.HelpdeskRequestParam.SupportType = helpDeskListingPageModel.ApplicationSupport[foundIndex]; }
                 else
                 {
                     await Global.CommonAlertAsync(AppResources.SupportType + " - " + AppResources.Required);
@@ -243,25 +243,25 @@ namespace MelteNo.HelpDesk
                 var se = supportexecutive.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
                 if (se.Count > 0)
                 {
-                    helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.SupportExecutive = se;
+                    helpdeskDomain.HelpdeskRequestParam.SupportExecutive = se;
                 }
 
                 var sg = supportgroup.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
                 if (sg.Count > 0)
                 {
-                    helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.SupportGroup = sg;
+                    helpdeskDomain.HelpdeskRequestParam.SupportGroup = sg;
                 }
 
                 if (Preferences.Get($"LoginUserType", string.Empty) != "B")
                 {
-                    helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Categorized = helpDeskListingPageModel.Categorized[helpDeskListingPageModel.CategorizedSelectedIndex];
+                    helpdeskDomain.HelpdeskRequestParam.Categorized = helpDeskListingPageModel.Categorized[helpDeskListingPageModel.CategorizedSelectedIndex];
                 }
             }
 
             var ru = usertype.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
             if (ru.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.RequestUser = ru;
+                helpdeskDomain.HelpdeskRequestParam.RequestUser = ru;
             }
             else if (App.UserMode == "U")
             {
@@ -280,7 +280,7 @@ namespace MelteNo.HelpDesk
                     await Global.CommonAlertAsync(AppResources.ticketnumber + " - " + AppResources.MaxLength240Character.Replace("240", "25"));
                     return false;
                 }
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.TicketNumber = helpDeskListingPageModel.TicketNumber;
+                helpdeskDomain.HelpdeskRequestParam.TicketNumber = helpDeskListingPageModel.TicketNumber;
             }
 
             if(Preferences.Get($"LoginUserType", string.Empty).ToLower() == "e" ||
@@ -297,7 +297,7 @@ namespace MelteNo.HelpDesk
                 {
                     if(!string.IsNullOrEmpty(helpDeskListingPageModel.Agency))
                     {
-                        helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Agency = helpDeskListingPageModel.Agency;
+                        helpdeskDomain.HelpdeskRequestParam.Agency = helpDeskListingPageModel.Agency;
                     }
                     else {
                         await Global.CommonAlertAsync(AppResources.Agency + " - " + AppResources.Required);
@@ -307,35 +307,35 @@ namespace MelteNo.HelpDesk
                 }
                 else
                 {
-                    helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Agency = helpDeskListingPageModel.Agency;
+                    helpdeskDomain.HelpdeskRequestParam.Agency = helpDeskListingPageModel.Agency;
                 }
 
             }
             else
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Agency = Preferences.Get($"UserAgency", string.Empty);
+                helpdeskDomain.HelpdeskRequestParam.Agency = Preferences.Get($"UserAgency", string.Empty);
             }
 
-            helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.ModuleType = App.UserMode.ToUpper();
+            helpdeskDomain.HelpdeskRequestParam.ModuleType = App.UserMode.ToUpper();
 
             var ca = category.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
             if (ca.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Category = ca;
+                helpdeskDomain.HelpdeskRequestParam.Category = ca;
             }
 
 
             var sc = subCategory.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
             if (sc.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.SubCategory = sc;
+                helpdeskDomain.HelpdeskRequestParam.SubCategory = sc;
             }
 
 
             var sn = nature.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
             if (sn.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.SupportNature = sn;
+                helpdeskDomain.HelpdeskRequestParam.SupportNature = sn;
             }
 
 
@@ -343,21 +343,21 @@ namespace MelteNo.HelpDesk
             var st = status.Tokens.Cast<object>().ToList().OfType<ReferenceCodes>().ToList();
             if (st.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Status = st;
+                helpdeskDomain.HelpdeskRequestParam.Status = st;
             }
 
 
             var se1 = severity.Tokens.Cast<object>().ToList().OfType<ReferenceCodes>().ToList();
             if (se1.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Severity = se1;
+                helpdeskDomain.HelpdeskRequestParam.Severity = se1;
             }
 
 
             var ot = occurence.Tokens.Cast<object>().ToList().OfType<ReferenceCodes>().ToList();
             if (ot.Count > 0)
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Occurrence = ot;
+                helpdeskDomain.HelpdeskRequestParam.Occurrence = ot;
             }
 
 
@@ -365,7 +365,7 @@ namespace MelteNo.HelpDesk
             {
 
                 int foundIndex = helpDeskListingPageModel.ApplicationType.FindIndex(c => c.DisplayName == helpDeskListingPageModel.ApplicationSearchText);
-                if (foundIndex != -1) { helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Application = helpDeskListingPageModel.ApplicationType[foundIndex]; }
+                if (foundIndex != -1) { helpdeskDomain.HelpdeskRequestParam.Application = helpDeskListingPageModel.ApplicationType[foundIndex]; }
                 else
                 {
                     await Global.CommonAlertAsync(AppResources.Application + " - " + AppResources.Required);
@@ -376,7 +376,7 @@ namespace MelteNo.HelpDesk
             if (!string.IsNullOrEmpty(helpDeskListingPageModel.ModuleSearchText))
             {
                 int foundIndex = helpDeskListingPageModel.Module.FindIndex(c => c.DisplayName == helpDeskListingPageModel.ModuleSearchText);
-                if (foundIndex != -1) { helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Module = helpDeskListingPageModel.Module[foundIndex]; }
+                if (foundIndex != -1) { helpdeskDomain.HelpdeskRequestParam.Module = helpDeskListingPageModel.Module[foundIndex]; }
                 else
                 {
                     await Global.CommonAlertAsync(AppResources.Module + " - " + AppResources.Required);
@@ -387,7 +387,7 @@ namespace MelteNo.HelpDesk
             if (!string.IsNullOrEmpty(helpDeskListingPageModel.ProgramSearchText))
             {
                 int foundIndex = helpDeskListingPageModel.Program.FindIndex(c => c.DisplayName == helpDeskListingPageModel.ProgramSearchText);
-                if (foundIndex != -1 ) { helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.Program = helpDeskListingPageModel.Program[foundIndex]; }
+                if (foundIndex != -1 ) { helpdeskDomain.HelpdeskRequestParam.Program = helpDeskListingPageModel.Program[foundIndex]; }
                 else
                 {
                     await Global.CommonAlertAsync(AppResources.Program + " - " + AppResources.Required);
@@ -398,10 +398,11 @@ namespace MelteNo.HelpDesk
 
             if (!string.IsNullOrEmpty(helpDeskListingPageModel.ShortDescription))
             {
-                helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.ShortDescription = helpDeskListingPageModel.ShortDescription;
+                helpdeskDomain.HelpdeskRequestParam.ShortDescription = helpDeskListingPageModel.ShortDescription;
             }
 
-            helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.SearchBasedOn = helpDeskListingPageModel.SelectDateRangeItems[helpDeskListingPageModel.DateRangeSelectedIndex];
+            helpdeskDomain.HelpdeskRequestParam.SearchBasedOn = helpDeskListingPageModel.SelectDateRangeItems[helpDeskListingPageModel.DateRangeSelectedIndex];
+            helpDeskListingPageModel.helpdeskDomainGlobal = helpdeskDomain;
 
             helpDeskListingPageModel.SRSearchText = string.Empty;
             helpDeskListingPageModel.TicketSearchText = string.Empty;
@@ -453,6 +454,8 @@ namespace MelteNo.HelpDesk
                 else
                     helpDeskListingPageModel.ProgramSearchText = string.Empty;
 
+                foreach (var tokens in new[] { usertype, category, subCategory, nature, status, severity, occurence, supportgroup, supportexecutive })
+                    tokens.Tokens.Clear();
                 helpDeskListingPageModel.UserSelectedIndex = 0;
 
                 var selectedUserTypes = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.RequestUser;

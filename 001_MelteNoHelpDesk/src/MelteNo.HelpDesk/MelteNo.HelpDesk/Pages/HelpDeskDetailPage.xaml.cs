@@ -281,7 +281,7 @@ namespace MelteNo.HelpDesk
                 {
                     int applicationIndex = helpDeskDetailPageModel.ApplicationTypeItems.IndexOf(helpDeskDetailPageModel.ApplicationTypeItems.FirstOrDefault(c => c.DisplayName == helpDeskDetailPageModel.ACApplicationSearchText));
                     int moduleIndex = helpDeskDetailPageModel.ModuleItems.IndexOf(helpDeskDetailPageModel.ModuleItems.FirstOrDefault(c => c.DisplayName == helpDeskDetailPageModel.ACModuleSearchText));
-                    helpDeskDetailPageModel.SubCategoryItems = App.LovCommonDomain?.SubCategoryMasterLovDetails.Where(c => c.CharValue1 == helpDeskDetailPageModel.ApplicationTypeItems[applicationIndex].KeyString && c.CharValue2 == helpDeskDetailPageModel.ModuleItems[moduleIndex].KeyString && c.CharValue3 == selectedItem.KeyString).ToList();
+                    helpDeskDetailPageModel.SubCategoryItems = App.LovCommonDomain?.SubCategoryMasterLovDetails.Where(c => c.CharValue1 == helpDeskDetailPageModel.ApplicationTypeItems.ElementAtOrDefault(applicationIndex)?.KeyString && c.CharValue2 == helpDeskDetailPageModel.ModuleItems.ElementAtOrDefault(moduleIndex)?.KeyString && c.CharValue3 == selectedItem.KeyString).ToList();
                     SubCategory.Text = helpDeskDetailPageModel.ACSearchSubCategory = string.Empty;
                     Device.BeginInvokeOnMainThread(() =>
                     {

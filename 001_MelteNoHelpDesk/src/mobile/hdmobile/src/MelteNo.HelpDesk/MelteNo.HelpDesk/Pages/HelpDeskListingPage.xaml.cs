@@ -262,12 +262,8 @@ namespace MelteNo.HelpDesk
                             }
                             else
                             {
-                                commonDomain.UserMasterLovDetails.Add(new BaseMaster()
-                                {
-                                    Code = Preferences.Get("UserCode", string.Empty),
-                                    Description = Preferences.Get("AuxilaryUsername", string.Empty),
-                                    DisplayName = Preferences.Get("UserCode", string.Empty)
-                                });
+                                commonDomain = commonDomain ?? new CommonDomain();
+                                commonDomain.UserMasterLovDetails = new List<BaseMaster>();
                             }
 
                             if (!isTAauxilaryuser)
@@ -319,9 +315,9 @@ namespace MelteNo.HelpDesk
                 {
                     var removebaseMasterlist = e.NewItems.Cast<object>().ToList().OfType<BaseMaster>().ToList();
                     this.helpDeskListingPageModel.Category.AddRange(App.LovCommonDomain?.CategoryMasterLovDetails.Where(c => removebaseMasterlist.Any(m => m.KeyString == c.CharValue1)).ToList());
-                    foreach (var baseMaster in this.helpDeskListingPageModel.Category)
+                    foreach (var baseMaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category))
                     {
-                        if (this.helpDeskListingPageModel.Category.Any(c => c.DisplayName == baseMaster.DisplayName))
+                        if (this.helpDeskListingPageModel.Category.Count(c => c.DisplayName == baseMaster.DisplayName) > 1)
                         {
                             this.helpDeskListingPageModel.Category.Remove(baseMaster);
                         }
@@ -333,20 +329,20 @@ namespace MelteNo.HelpDesk
                 else if (e.Action == NotifyCollectionChangedAction.Remove)
                 {
                     var removebaseMasterlist = e.OldItems.Cast<object>().ToList().OfType<BaseMaster>().ToList();
-                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category.Where(c => c.CharValue1 == removebaseMasterlist.FirstOrDefault().CharValue1)))
+                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category.Where(c => c.CharValue1 == removebaseMasterlist.FirstOrDefault().KeyString)))
                     {
                         this.helpDeskListingPageModel.Category.Remove(basemaster);
                         if (this.category.Tokens.Count > 0)
                         {
-                            foreach (BaseMaster bm in this.category.Tokens)
+                            foreach (BaseMaster bm in this.category.Tokens.ToList())
                             {
                                 if (bm.CharValue1 == basemaster.CharValue1)
                                 {
                                     if (this.subCategory.Tokens.Count > 0)
                                     {
-                                        foreach (BaseMaster item in this.subCategory.Tokens)
+                                        foreach (BaseMaster item in this.subCategory.Tokens.ToList())
                                         {
-                                            if (bm.KeyString == item.CharValue1)
+                                            if (bm.KeyString == item.CharValue3)
                                             {
                                                 this.subCategory.Tokens.Remove(item);
 
