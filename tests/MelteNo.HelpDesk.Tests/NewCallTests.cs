@@ -70,7 +70,7 @@ namespace MelteNo.HelpDesk.Tests
                 Assert.Contains("PROMPT", Attach(choice, path));
             var photo = Store.Uploads.Where(u => !before.Contains(u.Key)).Single(u => u.Value.Info.FileName.EndsWith(".jpg")).Value.Info.FileName;
 
-            var removed = Phone.Do("tap DeleteLabel_Tapped", "show");
+            var removed = Phone.Do("tap DeleteAttachment_Tapped", "show");
             Assert.DoesNotContain(photo, removed);
             Assert.Contains("[5] sound.mp3", removed);
             Assert.DoesNotContain(Store.Uploads.Values, u => u.Info.FileName == photo);

@@ -4,7 +4,6 @@ using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Primitives;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
-using Telerik.XamarinForms.Common.Http;
 using Newtonsoft.Json;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
@@ -18,17 +17,17 @@ namespace MelteNo.HelpDesk
             InitializeComponent();
         }
 
-        private DataTemplate CreateCompactPersonItemTemplate()
+        private DataTemplate CreateSeverityItemTemplate()
         {
-            return CreatePersonItemTemplate(LayoutOptions.Start, false);
+            return CreateImageItemTemplate(LayoutOptions.Start, false);
         }
 
-        private DataTemplate CreateExpandedPersonItemTemplate()
+        private DataTemplate CreateOccurrenceItemTemplate()
         {
-            return CreatePersonItemTemplate(LayoutOptions.FillAndExpand, true);
+            return CreateImageItemTemplate(LayoutOptions.FillAndExpand, true);
         }
 
-        private static DataTemplate CreatePersonItemTemplate(LayoutOptions rowHorizontalOptions, bool expandName)
+        private static DataTemplate CreateImageItemTemplate(LayoutOptions rowHorizontalOptions, bool expandName)
         {
             return new DataTemplate(() =>
             {
@@ -42,9 +41,9 @@ namespace MelteNo.HelpDesk
                 };
                 itemLayout.SetBinding(VisualElement.OpacityProperty, "Opacity");
 
-                var personImage = new Image();
-                personImage.SetBinding(Image.SourceProperty, "Image");
-                itemLayout.Children.Add(personImage);
+                var itemImage = new Image();
+                itemImage.SetBinding(Image.SourceProperty, "Image");
+                itemLayout.Children.Add(itemImage);
 
                 var nameLabel = new Label
                 {

@@ -7,7 +7,7 @@ namespace MelteNo.HelpDesk
 {
     public partial class HelpDeskDetailPage : ContentPage
     {
-        private object LoadDataTemplate()
+        private object CreateResponseCell()
         {
             var stringToColorConverter = (IValueConverter)FindTemplateResource("StringToColorConverter");
             var notClickableImage = (Style)FindTemplateResource("NotClickableImage");
@@ -244,7 +244,7 @@ namespace MelteNo.HelpDesk
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

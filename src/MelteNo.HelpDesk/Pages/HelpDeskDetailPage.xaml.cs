@@ -30,15 +30,15 @@ namespace MelteNo.HelpDesk
                 helpDeskDetailPageModel = new HelpDeskDetailPageModel(helpdeskBase,mode);
                 glbHelpdeskBase = helpdeskBase;
                 BindingContext = helpDeskDetailPageModel;
-                navigationbar.OptionsCicked += Navigationbar_OptionsCicked;
+                navigationbar.OptionsClicked += Navigationbar_OptionsClicked;
 
-                navigationbar.BackCicked += Navigationbar_BackCicked;
+                navigationbar.BackClicked += Navigationbar_BackClicked;
                 ucpopup.PopupClicked += OptionShow_PopupClicked;
-                responseItems.ItemTemplate = new DataTemplate(LoadDataTemplate);
+                responseItems.ItemTemplate = new DataTemplate(CreateResponseCell);
                 initialAttachmentItems.ItemTemplate = CreateAttachmentTemplate();
                 responseAttachmentItems.ItemTemplate = CreateEditableAttachmentTemplate();
-                severityItems.ItemTemplate = CreateCompactPersonItemTemplate();
-                occuranceItems.ItemTemplate = CreateExpandedPersonItemTemplate();
+                severityItems.ItemTemplate = CreateSeverityItemTemplate();
+                occuranceItems.ItemTemplate = CreateOccurrenceItemTemplate();
                 SupportExecutive.LoadingTemplate = CreateSearchingTemplate();
                 helpDeskDetailPageModel.IsCategorizedVisible = false;
                 if (App.UserMode == "U")
@@ -74,12 +74,12 @@ namespace MelteNo.HelpDesk
             return true;
         }
 
-        private void Navigationbar_OptionsCicked(object sender, EventArgs e)
+        private void Navigationbar_OptionsClicked(object sender, EventArgs e)
         {
             ucpopup.OptionsVisible = !ucpopup.OptionsVisible;
         }
 
-        private void Navigationbar_BackCicked(object sender, EventArgs e)
+        private void Navigationbar_BackClicked(object sender, EventArgs e)
         {
             helpDeskDetailPageModel.BackCommand.Execute(null);
         }
@@ -135,7 +135,7 @@ namespace MelteNo.HelpDesk
             var response = (HelpdeskResponseBase)((Image)sender).BindingContext;
             if (response != null)
             {
-                helpDeskDetailPageModel.ResponseType(response, AppConstants.Reply);
+                helpDeskDetailPageModel.OpenResponseForm(response, AppConstants.Reply);
             }
         }
 

@@ -77,13 +77,13 @@ namespace MelteNo.HelpDesk
                 helpdeskIdLabel.SetBinding(Label.TextProperty, "HelpdeskID");
                 gridRight.Children.Add(helpdeskIdLabel, 0, 0);
                 StackLayout stackRightRow2 = new StackLayout() { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand };
-                stackRightRow2.Children.Add(new Label() { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), Text = (string)new TranslateExtension { Text = "ShortDescription" }.ProvideValue((IServiceProvider)null), TextColor = Color.FromHex("#616161"), HorizontalOptions = LayoutOptions.StartAndExpand, MaxLines = 1, LineBreakMode = LineBreakMode.NoWrap });
+                stackRightRow2.Children.Add(new Label() { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), Text = (string)new TranslateExtension { Text = "ShortDescription" }.ProvideValue(null), TextColor = Color.FromHex("#616161"), HorizontalOptions = LayoutOptions.StartAndExpand, MaxLines = 1, LineBreakMode = LineBreakMode.NoWrap });
                 Label shortDescriptionLabel = new Label() { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontAttributes = FontAttributes.None, TextColor = Color.FromHex("#1d529b"), MaxLines = 2, LineBreakMode = LineBreakMode.TailTruncation };
                 shortDescriptionLabel.SetBinding(Label.TextProperty, "ShortDescription");
                 stackRightRow2.Children.Add(shortDescriptionLabel);
                 gridRight.Children.Add(stackRightRow2, 0, 1);
                 StackLayout stackRightRow3 = new StackLayout() { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, Margin = new Thickness(0, 5, 0, 0) };
-                stackRightRow3.Children.Add(new Label() { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), Text = (string)new TranslateExtension { Text = "DetailedDescription" }.ProvideValue((IServiceProvider)null), TextColor = Color.FromHex("#616161"), HorizontalOptions = LayoutOptions.StartAndExpand, MaxLines = 1, LineBreakMode = LineBreakMode.NoWrap });
+                stackRightRow3.Children.Add(new Label() { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), Text = (string)new TranslateExtension { Text = "DetailedDescription" }.ProvideValue(null), TextColor = Color.FromHex("#616161"), HorizontalOptions = LayoutOptions.StartAndExpand, MaxLines = 1, LineBreakMode = LineBreakMode.NoWrap });
                 Label mobileDescriptionLabel = new Label() { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontAttributes = FontAttributes.None, TextColor = Color.FromHex("#1d529b"), MaxLines = 1, LineBreakMode = LineBreakMode.TailTruncation };
                 mobileDescriptionLabel.SetBinding(Label.TextProperty, "MobileDescription");
                 stackRightRow3.Children.Add(mobileDescriptionLabel);

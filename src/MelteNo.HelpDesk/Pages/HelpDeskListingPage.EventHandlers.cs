@@ -16,8 +16,6 @@ namespace MelteNo.HelpDesk
         #region “Unfocused” event handlers for AutoCompletes
         void SubCategory_Unfocused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
         {
-            var tokens = subCategory.Tokens.Count; // This property has been added specifically for the purpose of calling this handler when token is deleted. Even though we are not doing something with this property, it will trigger the handler when a token is deleted. If we remove this property from here, the handler will not fire when token is deleted.
-
             if (!string.IsNullOrEmpty(subCategory.Text))
                 if (!helpDeskListingPageModel.SubCategory.Any(c => c.DisplayName == subCategory.Text))
                     subCategory.Text = string.Empty;
@@ -239,14 +237,13 @@ namespace MelteNo.HelpDesk
             helpDeskListingPageModel.IsFilterApplied = true;
         }
 
-        void SaveAndAppendPreference(string mode)
+        void SaveOrResetFilterPreference(string mode)
         {
             try
             {
                 if (mode.ToUpper() == "SAVE")
                 {
-                    var FilterDict = new Dictionary<string, HelpdeskDomain>();
-                    FilterDict = JsonConvert.DeserializeObject<Dictionary<string, HelpdeskDomain>>(Preferences.Get("FilterPreference", string.Empty));
+                    var FilterDict = JsonConvert.DeserializeObject<Dictionary<string, HelpdeskDomain>>(Preferences.Get("FilterPreference", string.Empty));
                     if (FilterDict != null && FilterDict.ContainsKey(Preferences.Get("UserCode", string.Empty)))
                     {
                         FilterDict.Remove(Preferences.Get("UserCode", string.Empty));
@@ -255,8 +252,8 @@ namespace MelteNo.HelpDesk
                     {
                         FilterDict = new Dictionary<string, HelpdeskDomain>();
                     }
-                    var users = Preferences.Get("UserCode", string.Empty);
-                    FilterDict.Add(users, helpDeskListingPageModel.helpdeskDomainGlobal);
+                    var userCode = Preferences.Get("UserCode", string.Empty);
+                    FilterDict.Add(userCode, helpDeskListingPageModel.helpdeskDomainGlobal);
                     var Savedata = JsonConvert.SerializeObject(FilterDict, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                     Preferences.Set("FilterPreference", Savedata);
                     Preferences.Set("IsFilterPreferenceSaved", "Y");
@@ -284,7 +281,7 @@ namespace MelteNo.HelpDesk
             {
                 if (await FilteredItems())
                 {
-                    SaveAndAppendPreference("SAVE");
+                    SaveOrResetFilterPreference("SAVE");
                 }
             }
             else
@@ -296,7 +293,7 @@ namespace MelteNo.HelpDesk
 
         void ClearFilterPreference_Tapped(object sender, EventArgs e)
         {
-            SaveAndAppendPreference("RESET");
+            SaveOrResetFilterPreference("RESET");
         }
 
         void FromDateSelected(object sender, DateChangedEventArgs e)

@@ -23,15 +23,15 @@ namespace MelteNo.HelpDesk
         /// </summary>
         /// <param name="sender"> sender </param>
         /// <param name="e"> arguments </param>
-        private void sktl_tapped(object sender, EventArgs e)
+        private void RemoveTokenContainer_Tapped(object sender, EventArgs e)
         {
             try
             {
-                var skStack = sender as StackLayout;
+                var iconContainer = sender as StackLayout;
 
-                if (skStack != null)
+                if (iconContainer != null)
                 {
-                    var basemaster = skStack.BindingContext as BaseMaster;
+                    var basemaster = iconContainer.BindingContext as BaseMaster;
                     if (basemaster != null)
                     {
                         if (this.usertype.Tokens.Contains(basemaster))
@@ -106,11 +106,11 @@ namespace MelteNo.HelpDesk
         }
 
         /// <summary>
-        /// When clicked arrow in the total count will popup
+        /// When tapped on the total count, slides it down or back up
         /// </summary>
-        /// <param name="sender"> arguments </param>
+        /// <param name="sender"> sender </param>
         /// <param name="e"> arguments </param>
-        private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
+        private void TotalItems_Tapped(object sender, EventArgs e)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace MelteNo.HelpDesk
         /// </summary>
         /// <param name="sender"> sender </param>
         /// <param name="e"> arguments </param>
-        private async void RadButton_Clicked(object sender, EventArgs e)
+        private async void NewCall_Clicked(object sender, EventArgs e)
         {
             try
             {
@@ -208,7 +208,7 @@ namespace MelteNo.HelpDesk
         /// </summary>
         /// <param name="sender"> sender </param>
         /// <param name="e"> arguments </param>
-        private void Navigationbar_FilterCicked(object sender, EventArgs e)
+        private void Navigationbar_FilterClicked(object sender, EventArgs e)
         {
             this.ContentPage_Appearing(sender, e);
             this.helpDeskListingPageModel.LoadLovDetails();
@@ -224,7 +224,7 @@ namespace MelteNo.HelpDesk
         /// </summary>
         /// <param name="sender"> sender </param>
         /// <param name="e"> arguments </param>
-        private void Navigationbar_ExitCicked(object sender, EventArgs e)
+        private void Navigationbar_ExitClicked(object sender, EventArgs e)
         {
             this.helpDeskListingPageModel.ExitCommand.Execute(null);
         }
@@ -241,7 +241,6 @@ namespace MelteNo.HelpDesk
             {
                 if (Global.HasConnectivity)
                 {
-                    var autocomplete = (RadAutoCompleteView)sender;
                     this.usertype.ItemsSource = null;
                     commonDomain = new CommonDomain();
                     if (this.isRemoteSearchRunning)
@@ -254,10 +253,10 @@ namespace MelteNo.HelpDesk
                             domain.UserCode = searchTerm;
                             domain.UserType = "U";
                             commonDomain = await App.ServiceManager.GetUserTypeDetails(domain);
-                            bool isTAauxilaryuser = false;
+                            bool isCurrentUserListed = false;
                             if (commonDomain?.UserMasterLovDetails != null)
                             {
-                                isTAauxilaryuser = commonDomain.UserMasterLovDetails.Any(c => c.DisplayName
+                                isCurrentUserListed = commonDomain.UserMasterLovDetails.Any(c => c.DisplayName
                                                                                          .Contains(Preferences.Get("AuxilaryUsername", string.Empty)));
                             }
                             else
@@ -266,7 +265,7 @@ namespace MelteNo.HelpDesk
                                 commonDomain.UserMasterLovDetails = new List<BaseMaster>();
                             }
 
-                            if (!isTAauxilaryuser)
+                            if (!isCurrentUserListed)
                             {
                                 commonDomain.UserMasterLovDetails.Add(new BaseMaster()
                                 {
@@ -313,8 +312,8 @@ namespace MelteNo.HelpDesk
             {
                 if (e.Action == NotifyCollectionChangedAction.Add)
                 {
-                    var removebaseMasterlist = e.NewItems.Cast<object>().ToList().OfType<BaseMaster>().ToList();
-                    this.helpDeskListingPageModel.Category.AddRange(App.LovCommonDomain?.CategoryMasterLovDetails.Where(c => removebaseMasterlist.Any(m => m.KeyString == c.CharValue1)).ToList());
+                    var addedSupportTypes = e.NewItems.OfType<BaseMaster>().ToList();
+                    this.helpDeskListingPageModel.Category.AddRange(App.LovCommonDomain?.CategoryMasterLovDetails.Where(c => addedSupportTypes.Any(m => m.KeyString == c.CharValue1)).ToList());
                     foreach (var baseMaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category))
                     {
                         if (this.helpDeskListingPageModel.Category.Count(c => c.DisplayName == baseMaster.DisplayName) > 1)
@@ -324,12 +323,12 @@ namespace MelteNo.HelpDesk
                     }
 
                     this.helpDeskListingPageModel.IsFilterApplied = true;
-                    this.helpDeskListingPageModel.ApplicationType = App.LovCommonDomain?.ApplicationMasterLovDetails.Where(c => removebaseMasterlist.Any(m => m.KeyString == c.CharValue1)).ToList();
+                    this.helpDeskListingPageModel.ApplicationType = App.LovCommonDomain?.ApplicationMasterLovDetails.Where(c => addedSupportTypes.Any(m => m.KeyString == c.CharValue1)).ToList();
                 }
                 else if (e.Action == NotifyCollectionChangedAction.Remove)
                 {
-                    var removebaseMasterlist = e.OldItems.Cast<object>().ToList().OfType<BaseMaster>().ToList();
-                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category.Where(c => c.CharValue1 == removebaseMasterlist.FirstOrDefault().KeyString)))
+                    var addedSupportTypes = e.OldItems.OfType<BaseMaster>().ToList();
+                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category.Where(c => c.CharValue1 == addedSupportTypes.FirstOrDefault().KeyString)))
                     {
                         this.helpDeskListingPageModel.Category.Remove(basemaster);
                         if (this.category.Tokens.Count > 0)
@@ -402,8 +401,8 @@ namespace MelteNo.HelpDesk
                 }
                 else if (e.Action == NotifyCollectionChangedAction.Remove)
                 {
-                    var removebaseMasterlist = e.OldItems.Cast<object>().ToList().OfType<BaseMaster>().ToList();
-                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.SubCategory.Where(c => c.CharValue3 == removebaseMasterlist.FirstOrDefault().KeyString)))
+                    var addedSupportTypes = e.OldItems.OfType<BaseMaster>().ToList();
+                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.SubCategory.Where(c => c.CharValue3 == addedSupportTypes.FirstOrDefault().KeyString)))
                     {
                         this.helpDeskListingPageModel.SubCategory.Remove(basemaster);
                         this.subCategory.Tokens.Remove(basemaster);
@@ -517,7 +516,7 @@ namespace MelteNo.HelpDesk
             {
                 var basemaster = e.DataItem as BaseMaster;
 
-                foreach (var item in this.usertype.Tokens.ToList().Cast<object>().ToList().OfType<BaseMaster>().ToList())
+                foreach (var item in this.usertype.Tokens.OfType<BaseMaster>().ToList())
                 {
                     if (item.Code == basemaster.Code)
                     {

@@ -12,7 +12,7 @@ namespace MelteNo.HelpDesk
             {
                 var loadMoreLabel = new Label
                 {
-                    Text = (string)((IMarkupExtension)new TranslateExtension { Text = "LoadMore" }).ProvideValue(null),
+                    Text = (string)new TranslateExtension { Text = "LoadMore" }.ProvideValue(null),
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                     FontSize = 18
@@ -29,12 +29,12 @@ namespace MelteNo.HelpDesk
             });
         }
 
-        private DataTemplate CreateFirstTabTemplate()
+        private DataTemplate CreateDateRangeItemTemplate()
         {
             return new DataTemplate(CreateTabCell);
         }
 
-        private DataTemplate CreateSecondTabTemplate()
+        private DataTemplate CreateCategorizedItemTemplate()
         {
             return new DataTemplate(CreateTabCell);
         }

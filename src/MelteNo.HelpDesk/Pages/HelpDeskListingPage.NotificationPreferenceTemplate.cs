@@ -10,7 +10,7 @@ namespace MelteNo.HelpDesk
         {
             return new DataTemplate(() =>
             {
-                ColumnDefinition colDefination1 = new ColumnDefinition() { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("8*") };
+                ColumnDefinition colDefinition1 = new ColumnDefinition() { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("8*") };
                 ColumnDefinition colDefinition2 = new ColumnDefinition() { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("2*") };
 
                 RadBorder borderview = new RadBorder()
@@ -26,10 +26,10 @@ namespace MelteNo.HelpDesk
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0, 2, 0, 2),
                 };
-                internalContainer.ColumnDefinitions.Add(colDefination1);
+                internalContainer.ColumnDefinitions.Add(colDefinition1);
                 internalContainer.ColumnDefinitions.Add(colDefinition2);
 
-                Label lblHelpDeskTitle = new Label
+                Label lblNotificationDescription = new Label
                 {
                     FontSize = 15,
                     VerticalTextAlignment = TextAlignment.Center,
@@ -39,8 +39,8 @@ namespace MelteNo.HelpDesk
                     MaxLines = 2,
                     Margin = new Thickness(15, 0, 0, 0)
                 };
-                lblHelpDeskTitle.SetBinding(Label.TextProperty, "NotificationDescription");
-                internalContainer.Children.Add(lblHelpDeskTitle);
+                lblNotificationDescription.SetBinding(Label.TextProperty, "NotificationDescription");
+                internalContainer.Children.Add(lblNotificationDescription);
 
                 Switch switchNotification = new Switch
                 {

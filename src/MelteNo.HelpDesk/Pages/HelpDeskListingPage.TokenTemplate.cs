@@ -47,7 +47,7 @@ namespace MelteNo.HelpDesk
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};
 				var containerTap = new TapGestureRecognizer();
-				containerTap.Tapped += sktl_tapped;
+				containerTap.Tapped += RemoveTokenContainer_Tapped;
 				iconContainer.GestureRecognizers.Add(containerTap);
 
 				var iconLabel = new Label
@@ -59,7 +59,7 @@ namespace MelteNo.HelpDesk
 					TextColor = Color.Red
 				};
 				var iconTap = new TapGestureRecognizer();
-				iconTap.Tapped += label_tapped;
+				iconTap.Tapped += RemoveTokenLabel_Tapped;
 				iconLabel.GestureRecognizers.Add(iconTap);
 
 				iconContainer.Children.Add(iconLabel);

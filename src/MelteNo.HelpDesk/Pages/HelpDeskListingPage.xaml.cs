@@ -41,15 +41,15 @@ namespace MelteNo.HelpDesk
 
                 helpDeskItems.ItemTemplate = LoadDataTemplate();
                 helpDeskItems.LoadOnDemandItemTemplate = CreateLoadMoreTemplate();
-                dateRangeItems.ItemTemplate = CreateFirstTabTemplate();
-                categorizedItems.ItemTemplate = CreateSecondTabTemplate();
+                dateRangeItems.ItemTemplate = CreateDateRangeItemTemplate();
+                categorizedItems.ItemTemplate = CreateCategorizedItemTemplate();
                 notificationItems.ItemTemplate = LoadNotificationPreferenceTemplate();
-                foreach (var tokens in new[] { usertype, category, subCategory, nature, status, severity, occurence, supportgroup, supportexecutive })
-                    tokens.TokenTemplate = CreateDisplayNameTemplate();
+                foreach (var autoComplete in new[] { usertype, category, subCategory, nature, status, severity, occurence, supportgroup, supportexecutive })
+                    autoComplete.TokenTemplate = CreateDisplayNameTemplate();
 
-                navigationbar.ExitCicked += Navigationbar_ExitCicked;
-                navigationbar.FilterCicked += Navigationbar_FilterCicked;
-                navigationbar.OptionsCicked += Options_Tapped;
+                navigationbar.ExitClicked += Navigationbar_ExitClicked;
+                navigationbar.FilterClicked += Navigationbar_FilterClicked;
+                navigationbar.OptionsClicked += Options_Tapped;
 
                 serviceentry.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeCharacter);
                 ticketentry.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeCharacter);
@@ -240,13 +240,13 @@ namespace MelteNo.HelpDesk
 
             if (App.UserMode == "E")
             {
-                var se = supportexecutive.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
+                var se = supportexecutive.Tokens.OfType<BaseMaster>().ToList();
                 if (se.Count > 0)
                 {
                     helpdeskDomain.HelpdeskRequestParam.SupportExecutive = se;
                 }
 
-                var sg = supportgroup.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
+                var sg = supportgroup.Tokens.OfType<BaseMaster>().ToList();
                 if (sg.Count > 0)
                 {
                     helpdeskDomain.HelpdeskRequestParam.SupportGroup = sg;
@@ -258,7 +258,7 @@ namespace MelteNo.HelpDesk
                 }
             }
 
-            var ru = usertype.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
+            var ru = usertype.Tokens.OfType<BaseMaster>().ToList();
             if (ru.Count > 0)
             {
                 helpdeskDomain.HelpdeskRequestParam.RequestUser = ru;
@@ -318,21 +318,21 @@ namespace MelteNo.HelpDesk
 
             helpdeskDomain.HelpdeskRequestParam.ModuleType = App.UserMode.ToUpper();
 
-            var ca = category.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
+            var ca = category.Tokens.OfType<BaseMaster>().ToList();
             if (ca.Count > 0)
             {
                 helpdeskDomain.HelpdeskRequestParam.Category = ca;
             }
 
 
-            var sc = subCategory.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
+            var sc = subCategory.Tokens.OfType<BaseMaster>().ToList();
             if (sc.Count > 0)
             {
                 helpdeskDomain.HelpdeskRequestParam.SubCategory = sc;
             }
 
 
-            var sn = nature.Tokens.Cast<object>().ToList().OfType<BaseMaster>().ToList();
+            var sn = nature.Tokens.OfType<BaseMaster>().ToList();
             if (sn.Count > 0)
             {
                 helpdeskDomain.HelpdeskRequestParam.SupportNature = sn;
@@ -340,21 +340,21 @@ namespace MelteNo.HelpDesk
 
 
 
-            var st = status.Tokens.Cast<object>().ToList().OfType<ReferenceCodes>().ToList();
+            var st = status.Tokens.OfType<ReferenceCodes>().ToList();
             if (st.Count > 0)
             {
                 helpdeskDomain.HelpdeskRequestParam.Status = st;
             }
 
 
-            var se1 = severity.Tokens.Cast<object>().ToList().OfType<ReferenceCodes>().ToList();
-            if (se1.Count > 0)
+            var sev = severity.Tokens.OfType<ReferenceCodes>().ToList();
+            if (sev.Count > 0)
             {
-                helpdeskDomain.HelpdeskRequestParam.Severity = se1;
+                helpdeskDomain.HelpdeskRequestParam.Severity = sev;
             }
 
 
-            var ot = occurence.Tokens.Cast<object>().ToList().OfType<ReferenceCodes>().ToList();
+            var ot = occurence.Tokens.OfType<ReferenceCodes>().ToList();
             if (ot.Count > 0)
             {
                 helpdeskDomain.HelpdeskRequestParam.Occurrence = ot;
@@ -454,8 +454,8 @@ namespace MelteNo.HelpDesk
                 else
                     helpDeskListingPageModel.ProgramSearchText = string.Empty;
 
-                foreach (var tokens in new[] { usertype, category, subCategory, nature, status, severity, occurence, supportgroup, supportexecutive })
-                    tokens.Tokens.Clear();
+                foreach (var autoComplete in new[] { usertype, category, subCategory, nature, status, severity, occurence, supportgroup, supportexecutive })
+                    autoComplete.Tokens.Clear();
                 helpDeskListingPageModel.UserSelectedIndex = 0;
 
                 var selectedUserTypes = helpDeskListingPageModel.helpdeskDomainGlobal.HelpdeskRequestParam.RequestUser;
@@ -558,7 +558,7 @@ namespace MelteNo.HelpDesk
             helpDeskListingPageModel.BackCommand.Execute(null);
         }
 
-        private void label_tapped(object sender, EventArgs e)
+        private void RemoveTokenLabel_Tapped(object sender, EventArgs e)
         {
             try
             {

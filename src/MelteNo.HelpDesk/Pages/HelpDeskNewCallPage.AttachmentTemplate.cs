@@ -74,13 +74,13 @@ namespace MelteNo.HelpDesk
                 var deleteImage = new Image
                 {
                     Source = "ic_delete.png",
-                    StyleId = "DeleteLabel_Tapped",
+                    StyleId = "DeleteAttachment_Tapped",
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
                 deleteImage.SetBinding(VisualElement.IsVisibleProperty, "IsLocalAttachment");
                 var deleteTap = new TapGestureRecognizer();
-                deleteTap.Tapped += DeleteLabel_Tapped;
+                deleteTap.Tapped += DeleteAttachment_Tapped;
                 deleteImage.GestureRecognizers.Add(deleteTap);
                 actions.Children.Add(deleteImage);
 

@@ -25,9 +25,9 @@ namespace MelteNo.HelpDesk
                 helpDeskNewCallPageModel = new HelpDeskNewCallPageModel();
                 BindingContext = helpDeskNewCallPageModel;
 
-                navigationbar.OptionsCicked += Navigationbar_OptionsCicked;
+                navigationbar.OptionsClicked += Navigationbar_OptionsClicked;
 
-                navigationbar.BackCicked += Navigationbar_BackCicked;
+                navigationbar.BackClicked += Navigationbar_BackClicked;
 
                 ucpopup.PopupClicked += OptionShow_PopupClicked;
 
@@ -39,7 +39,7 @@ namespace MelteNo.HelpDesk
             }
         }
 
-        private void Navigationbar_OptionsCicked(object sender, EventArgs e)
+        private void Navigationbar_OptionsClicked(object sender, EventArgs e)
         {
             ucpopup.OptionsVisible = !ucpopup.OptionsVisible;
 
@@ -60,7 +60,7 @@ namespace MelteNo.HelpDesk
             }
         }
 
-        void Navigationbar_BackCicked(object sender, System.EventArgs e)
+        void Navigationbar_BackClicked(object sender, System.EventArgs e)
         {
             helpDeskNewCallPageModel.BackCommand.Execute(null);
         }
@@ -76,7 +76,7 @@ namespace MelteNo.HelpDesk
             popup.IsOpen = false;
         }
 
-        private async void DeleteLabel_Tapped(object sender, EventArgs e)
+        private async void DeleteAttachment_Tapped(object sender, EventArgs e)
         {
             try
             {
@@ -218,8 +218,7 @@ namespace MelteNo.HelpDesk
                 if (objBasemaster.DisplayName == "Not Specified")
                 {
                     int supportIndex = helpDeskNewCallPageModel.ApplicationSupport.IndexOf(helpDeskNewCallPageModel.ApplicationSupport.FirstOrDefault(c => c.DisplayName == helpDeskNewCallPageModel.SupportTypeText));
-                    List<BaseMaster> vrpSub = App.LovCommonDomain?.SubCategoryMasterLovDetails?.Where(c => c.CharValue1 == objBasemaster.KeyString).ToList();
-                    helpDeskNewCallPageModel.SubCategory = vrpSub;
+                    helpDeskNewCallPageModel.SubCategory = App.LovCommonDomain?.SubCategoryMasterLovDetails?.Where(c => c.CharValue1 == objBasemaster.KeyString).ToList();
                     helpDeskNewCallPageModel.SubCategoryString= helpDeskNewCallPageModel.SubCategory[0].DisplayName;
                 }
                 else

@@ -51,9 +51,9 @@ namespace MelteNo.HelpDesk
                 if (Device.RuntimePlatform == "iOS")
                 {
                     DeviceOrientation orientation = DependencyService.Get<IUtils>().GetOrientation();
-                    Dictionary<string, int> dic = DependencyService.Get<IUtils>().Screenresolution();
-                    int height = dic["Height"];
-                    int width = dic["Width"];
+                    Dictionary<string, int> screenSize = DependencyService.Get<IUtils>().Screenresolution();
+                    int height = screenSize["Height"];
+                    int width = screenSize["Width"];
                     string resolution = height.ToString() + "x" + width.ToString();
                     if (resolution == "414x896" || resolution == "896x414")
                     {

@@ -77,28 +77,28 @@ string.Empty, propertyChanged: PageNameChanged);
             set => SetValue(PageNameProperty, value);
         }
 
-        public event EventHandler ExitCicked;
+        public event EventHandler ExitClicked;
         private void Exit_Tapped(object sender, EventArgs e)
         {
-            ExitCicked?.Invoke(sender, e);
+            ExitClicked?.Invoke(sender, e);
         }
 
-        public event EventHandler FilterCicked;
+        public event EventHandler FilterClicked;
         private void Filter_Tapped(object sender, EventArgs e)
         {
-            FilterCicked?.Invoke(sender, e);
+            FilterClicked?.Invoke(sender, e);
         }
 
-        public event EventHandler OptionsCicked;
+        public event EventHandler OptionsClicked;
         private void Options_Tapped(object sender, EventArgs e)
         {
-            OptionsCicked?.Invoke(sender, e);
+            OptionsClicked?.Invoke(sender, e);
         }
 
-        public event EventHandler BackCicked;
+        public event EventHandler BackClicked;
         private void Back_Tapped(object sender, EventArgs e)
         {
-            BackCicked?.Invoke(sender, e);
+            BackClicked?.Invoke(sender, e);
         }
 
         public event EventHandler NotificationClicked;
