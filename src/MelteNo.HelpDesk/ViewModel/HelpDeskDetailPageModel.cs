@@ -125,7 +125,7 @@ namespace MelteNo.HelpDesk
             IsDetailIconVisible = (App.UserMode == AppConstants.UUserMode ? false : true);      
             if (mode == "Add")
             {
-                ResponseType(null,"Response");
+                OpenResponseForm(null,"Response");
             }
         }
         #endregion
@@ -359,9 +359,9 @@ namespace MelteNo.HelpDesk
                     HelpdeskDomain helpdeskDomainResponse = await App.ServiceManager.GetHelpdeskAttachmentDetails(helpdeskdomainRequest);
                     if (helpdeskDomainResponse?.HelpdeskAttachmentDetails != null)
                     {
-                        foreach(HelpdeskAttachment res in helpdeskDomainResponse?.HelpdeskAttachmentDetails)
+                        foreach(HelpdeskAttachment attachment in helpdeskDomainResponse?.HelpdeskAttachmentDetails)
                         {
-                            res.FileImage = Global.ExtensionImage(res.FileName, false);
+                            attachment.FileImage = Global.ExtensionImage(attachment.FileName, false);
                         }                      
                         InitialAttachments = new ObservableCollection<HelpdeskAttachment>(helpdeskDomainResponse.HelpdeskAttachmentDetails);
                         IsInitialAttachmentVisible = InitialAttachments.Count < 0 ? true : false;
@@ -409,9 +409,9 @@ namespace MelteNo.HelpDesk
                     if (helpdeskDomainResponse?.HelpdeskAttachmentDetails != null)
                     {
                         helpdeskDomainResponse?.HelpdeskAttachmentDetails.ForEach(c => c.IsLocalAttachment = false);
-                        foreach (HelpdeskAttachment res in helpdeskDomainResponse?.HelpdeskAttachmentDetails)
+                        foreach (HelpdeskAttachment attachment in helpdeskDomainResponse?.HelpdeskAttachmentDetails)
                         {                          
-                            res.FileImage = Global.ExtensionImage(res.FileName, false);
+                            attachment.FileImage = Global.ExtensionImage(attachment.FileName, false);
                         }
                         ResponseAttachments = new ObservableCollection<HelpdeskAttachment>(helpdeskDomainResponse.HelpdeskAttachmentDetails);
                         IsResponseAttachmentVisible = ResponseAttachments.Count > 0 ? true : false;
@@ -498,11 +498,11 @@ namespace MelteNo.HelpDesk
         /// </summary>
         public FileAttachment AttachmentHeader(string path)
         {
-            string UserUniqueID = DependencyService.Get<IUtils>().GetDeviceId() + DateTime.Now.Ticks.ToString();
+            string fileUniqueId = DependencyService.Get<IUtils>().GetDeviceId() + DateTime.Now.Ticks.ToString();
             return new FileAttachment()
             {
                 FileName = System.IO.Path.GetFileName(path),
-                FileUniqueID = UserUniqueID,
+                FileUniqueID = fileUniqueId,
                 UserCode = Preferences.Get(AppConstants.UserCode, string.Empty),
                 Agency = Preferences.Get(AppConstants.UserAgency, string.Empty),
                 Path = path,
@@ -537,47 +537,47 @@ namespace MelteNo.HelpDesk
                 {
                     ProgramItems = new List<BaseMaster>();
                 }
-                List<ReferenceCodes> r = App.CGRefCommonDomain.ReferenceCodeDetails?.Where(c => c.Description == "T_LT_HD_HEADER.HDH_SEVERITY").ToList();
-                for (int i = 0; i < r.Count; i++)
+                List<ReferenceCodes> severities = App.CGRefCommonDomain.ReferenceCodeDetails?.Where(c => c.Description == "T_LT_HD_HEADER.HDH_SEVERITY").ToList();
+                for (int i = 0; i < severities.Count; i++)
                 {
-                    r[i].Opacity = r[i].DisplayName == OldSeverity ? 1 : 0.4;
-                    if (r[i].Code == AppConstants.SeverityHighKey)
+                    severities[i].Opacity = severities[i].DisplayName == OldSeverity ? 1 : 0.4;
+                    if (severities[i].Code == AppConstants.SeverityHighKey)
                     {
-                        r[i].Image = AppConstants.SeverityHigh;
+                        severities[i].Image = AppConstants.SeverityHigh;
                     }
-                    else if (r[i].Code == AppConstants.SeverityLowKey)
+                    else if (severities[i].Code == AppConstants.SeverityLowKey)
                     {
-                        r[i].Image = AppConstants.SeverityLow;
+                        severities[i].Image = AppConstants.SeverityLow;
                     }
-                    else if (r[i].Code == AppConstants.SeverityVeryHighKey)
+                    else if (severities[i].Code == AppConstants.SeverityVeryHighKey)
                     {
-                        r[i].Image = AppConstants.SeverityVeryHigh;
+                        severities[i].Image = AppConstants.SeverityVeryHigh;
                     }
-                    else if (r[i].Code == AppConstants.SeverityMediumKey)
+                    else if (severities[i].Code == AppConstants.SeverityMediumKey)
                     {
-                        r[i].Image = AppConstants.SeverityNormal;
+                        severities[i].Image = AppConstants.SeverityNormal;
                     }
                 }
-                SeverityItems = new ObservableCollection<ReferenceCodes>(r.Reverse<ReferenceCodes>());
+                SeverityItems = new ObservableCollection<ReferenceCodes>(severities.Reverse<ReferenceCodes>());
 
-                List<ReferenceCodes> p = App.CGRefCommonDomain?.ReferenceCodeDetails?.Where(c => c.Description == "T_LT_HD_HEADER.HDH_OCCURRENCE").ToList();
-                for (int i = 0; i < p.Count; i++)
+                List<ReferenceCodes> occurrences = App.CGRefCommonDomain?.ReferenceCodeDetails?.Where(c => c.Description == "T_LT_HD_HEADER.HDH_OCCURRENCE").ToList();
+                for (int i = 0; i < occurrences.Count; i++)
                 {
-                    p[i].Opacity = p[i].DisplayName == OldOccurrence ? 1 : 0.4;
-                    if (p[i].Code == AppConstants.OccuranceFirstKey)
+                    occurrences[i].Opacity = occurrences[i].DisplayName == OldOccurrence ? 1 : 0.4;
+                    if (occurrences[i].Code == AppConstants.OccuranceFirstKey)
                     {
-                        p[i].Image = AppConstants.OccuranceFirst;
+                        occurrences[i].Image = AppConstants.OccuranceFirst;
                     }
-                    else if (p[i].Code == AppConstants.OccuranceRepeatKey)
+                    else if (occurrences[i].Code == AppConstants.OccuranceRepeatKey)
                     {
-                        p[i].Image = AppConstants.OccuranceRepeat;
+                        occurrences[i].Image = AppConstants.OccuranceRepeat;
                     }
-                    else if (p[i].Code == AppConstants.OccuranceSimilarKey)
+                    else if (occurrences[i].Code == AppConstants.OccuranceSimilarKey)
                     {
-                        p[i].Image = AppConstants.OccuranceSimilar;
+                        occurrences[i].Image = AppConstants.OccuranceSimilar;
                     }
                 }
-                OccuranceItems = new ObservableCollection<ReferenceCodes>(p.Reverse<ReferenceCodes>());
+                OccuranceItems = new ObservableCollection<ReferenceCodes>(occurrences.Reverse<ReferenceCodes>());
                 AgencyItems = App.LovCommonDomain?.LocationAgentLovDetails;
                 
                 ACSearchSupportType = glbHelpdeskBase.SupportType.DisplayName;
@@ -648,7 +648,7 @@ namespace MelteNo.HelpDesk
                 return false;
             }
         }
-        public async void ResponseType(HelpdeskResponseBase helpdeskResponseBase, string responseMode)
+        public async void OpenResponseForm(HelpdeskResponseBase helpdeskResponseBase, string responseMode)
         {
             try
             {
@@ -745,9 +745,9 @@ namespace MelteNo.HelpDesk
                         {
                             if (helpdeskDomainresult.Messages[0].Information != AppConstants.N)
                             {
-                                var selidx = HelpdeskResponses.IndexOf(helpdeskResponseBase);
-                                HelpdeskResponses[selidx].ReadStatus = new ReferenceCodes() { Code = AppConstants.ReadCode, DisplayName = AppConstants.Read };
-                                HelpdeskResponses[selidx].ResponseReadReplyImage = string.Empty;
+                                var responseIndex = HelpdeskResponses.IndexOf(helpdeskResponseBase);
+                                HelpdeskResponses[responseIndex].ReadStatus = new ReferenceCodes() { Code = AppConstants.ReadCode, DisplayName = AppConstants.Read };
+                                HelpdeskResponses[responseIndex].ResponseReadReplyImage = string.Empty;
                             }
                             else
                             {
@@ -832,10 +832,10 @@ namespace MelteNo.HelpDesk
                                     return;
                                 break;
                             case AppConstants.MediaDocument:
-                                var file = await Plugin.FilePicker.CrossFilePicker.Current.PickFile(Xamarin.Forms.DependencyService.Get<IUtils>().MimeTypes(AppConstants.MediaDocument));
-                                if (file != null)
+                                var document = await Plugin.FilePicker.CrossFilePicker.Current.PickFile(Xamarin.Forms.DependencyService.Get<IUtils>().MimeTypes(AppConstants.MediaDocument));
+                                if (document != null)
                                 {
-                                    Attachments.Add(AttachmentHeader(file.FilePath));
+                                    Attachments.Add(AttachmentHeader(document.FilePath));
                                 }
                                 else
                                     return;
@@ -873,10 +873,10 @@ namespace MelteNo.HelpDesk
                                     return;
                                 break;
                             case AppConstants.MediaAudio:
-                                var file1 = await Plugin.FilePicker.CrossFilePicker.Current.PickFile(Xamarin.Forms.DependencyService.Get<IUtils>().MimeTypes(AppConstants.MediaAudio));
-                                if (file1 != null)
+                                var audioFile = await Plugin.FilePicker.CrossFilePicker.Current.PickFile(Xamarin.Forms.DependencyService.Get<IUtils>().MimeTypes(AppConstants.MediaAudio));
+                                if (audioFile != null)
                                 {
-                                    Attachments.Add(AttachmentHeader(file1.FilePath));
+                                    Attachments.Add(AttachmentHeader(audioFile.FilePath));
                                 }
                                 else
                                     return;
@@ -893,7 +893,7 @@ namespace MelteNo.HelpDesk
                             {
                                  if (Global.HasConnectivity)
                                 {
-                                    List<FileAttachment> FileAttachmentDetails = null;
+                                    List<FileAttachment> savedAttachments = null;
                                     ResponseAttachments.Insert(0, new HelpdeskAttachment() { FileImage = Global.ExtensionImage(Attachments[Attachments.Count - 1].Path, true), FileName = Attachments[Attachments.Count - 1].FileName, FilePath = Attachments[Attachments.Count - 1].Path, IsLocalAttachment = Attachments[Attachments.Count - 1].IsLocalAttachment, Isuploading = true, FileUniqueID = Attachments[Attachments.Count - 1].FileUniqueID });
                                     IsResponseAttachmentVisible = ResponseAttachments.Count > 0 ? true : false;
                                     await Task.Run(async () =>
@@ -901,24 +901,24 @@ namespace MelteNo.HelpDesk
                                         FileAttachmentDomain filedomain = new FileAttachmentDomain();
                                         filedomain.FileAttachmentDetails = new List<FileAttachment>() { Attachments[Attachments.Count - 1] };
                                         filedomain.IsFromMobile = true;
-                                        FileAttachmentDetails = await App.ServiceManager.SaveLocalAttachment(filedomain);
+                                        savedAttachments = await App.ServiceManager.SaveLocalAttachment(filedomain);
                                     });                                    
-                                    if (FileAttachmentDetails?.Count > 0)
+                                    if (savedAttachments?.Count > 0)
                                     {
-                                        int index = Attachments.IndexOf(Attachments.FirstOrDefault(c => c.FileUniqueID == FileAttachmentDetails[0].FileUniqueID));
+                                        int index = Attachments.IndexOf(Attachments.FirstOrDefault(c => c.FileUniqueID == savedAttachments[0].FileUniqueID));
                                         if (index != -1)
                                         {
                                             string attachmentPath = Attachments[index].Path;
-                                            Attachments[index] = FileAttachmentDetails[0];
+                                            Attachments[index] = savedAttachments[0];
                                             Attachments[index].FileImage = Global.ExtensionImage(attachmentPath, true);
                                             Attachments[index].Path = attachmentPath;
                                             Attachments[index].IsLocalAttachment = true;
                                             Attachments[index].Isuploading = false;
                                         }
-                                        int indexfin = ResponseAttachments.IndexOf(ResponseAttachments.FirstOrDefault(c => c.FileUniqueID == FileAttachmentDetails[0].FileUniqueID));
-                                        if (indexfin != -1)
+                                        int responseAttachmentIndex = ResponseAttachments.IndexOf(ResponseAttachments.FirstOrDefault(c => c.FileUniqueID == savedAttachments[0].FileUniqueID));
+                                        if (responseAttachmentIndex != -1)
                                         {
-                                            ResponseAttachments[indexfin].Isuploading = false;
+                                            ResponseAttachments[responseAttachmentIndex].Isuploading = false;
                                         }
                                     }
                                 }
@@ -1061,10 +1061,10 @@ namespace MelteNo.HelpDesk
                         }
                         helpdeskResponse.UserExecutive = glbHelpdeskBase.SupportExecutive.Code;
                         helpdeskResponse.ResponseTo = App.UserMode == AppConstants.UUserMode ? AppConstants.ResponseToExecutive : AppConstants.ResponseToUser;
-                        HelpdeskResponseBase res = HelpdeskResponses.FirstOrDefault(c => c.IsResponseChecked == true);
-                        if (res != null)
+                        HelpdeskResponseBase checkedResponse = HelpdeskResponses.FirstOrDefault(c => c.IsResponseChecked == true);
+                        if (checkedResponse != null)
                         {
-                            helpdeskResponse.OldResponseKey = res.Key;
+                            helpdeskResponse.OldResponseKey = checkedResponse.Key;
                         }
                         List<HelpdeskResponse> helpdeskResponses = new List<HelpdeskResponse>();
                         helpdeskDomainResponse.HelpdeskResponseDetails = helpdeskResponses;
@@ -1424,7 +1424,7 @@ namespace MelteNo.HelpDesk
         public Command AddReply_Command => new Command
                                (() =>
                                {
-                                   ResponseType(null,AppConstants.Response);
+                                   OpenResponseForm(null,AppConstants.Response);
                                });        
         public Command RefreshCommand => new Command(async () =>
         {

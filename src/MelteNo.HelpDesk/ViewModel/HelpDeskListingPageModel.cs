@@ -19,7 +19,7 @@ namespace MelteNo.HelpDesk
         private string lovTime;
         private string cgRefTime;
         private string usertype;
-        private string initialCall;
+        private string initialCallTime;
         private string totaltime = string.Empty;
 
         static Stopwatch stopWatch = new Stopwatch();
@@ -42,7 +42,7 @@ namespace MelteNo.HelpDesk
             _application = new List<BaseMaster>();
             _module = new List<BaseMaster>();
             _program = new List<BaseMaster>();
-            fromDate = DateTime.Now.Date.AddDays(-1 * Convert.ToInt32(App.Configuration.DateFilterThresholdValue));
+            fromDate = DateTime.Now.Date.AddDays(-1 * App.Configuration.DateFilterThresholdValue);
             toDate = DateTime.Now.Date;
             _popUpOpacity = 1;
             _searchSupportType = string.Empty;
@@ -82,7 +82,7 @@ namespace MelteNo.HelpDesk
             SelectDateRangeItems = new ObservableCollection<ReferenceCodes>(datelists);
         }
 
-        public async Task<HelpdeskBase> GetNotificationDetailID(string searchText)
+        public async Task<HelpdeskBase> GetNotificationDetailID(string helpdeskId)
         {
             HelpdeskBase helpdeskBase = new HelpdeskBase();
             HelpdeskDomain helpdeskDomain = new HelpdeskDomain();
@@ -92,7 +92,7 @@ namespace MelteNo.HelpDesk
             helpdeskDomain.HelpdeskRequestParam.UserCode = Preferences.Get("UserCode", string.Empty);
             helpdeskDomain.HelpdeskRequestParam.CurrentUser = Preferences.Get("UserCode", string.Empty);
             helpdeskDomain.HelpdeskRequestParam.Agency = Preferences.Get("UserAgency", string.Empty);
-            helpdeskDomain.HelpdeskRequestParam.HelpdeskID = searchText;
+            helpdeskDomain.HelpdeskRequestParam.HelpdeskID = helpdeskId;
             helpdeskDomain.PageNo = 1;
             helpdeskDomain.PageSize = 1;
             helpdeskDomain.ReadFromCache = false;
@@ -190,7 +190,7 @@ namespace MelteNo.HelpDesk
                             await GetUserTypeDetails();
                             if (!string.IsNullOrEmpty(Preferences.Get("NotificationSRID", string.Empty)))
                             {
-                                helpdeskBase = await GetNotificationDetailID(Preferences.Get("NotificationSRID", string.Empty));
+                                notificationHelpdesk = await GetNotificationDetailID(Preferences.Get("NotificationSRID", string.Empty));
                             }
 
                             else if (Preferences.Get("IsFilterPreferenceSaved", string.Empty) == "Y")
@@ -242,9 +242,9 @@ namespace MelteNo.HelpDesk
                         ShowBusyIndicator(false);
                     }
                 });
-                if (helpdeskBase != null)
+                if (notificationHelpdesk != null)
                 {
-                    await Application.Current.MainPage.Navigation.PushAsync(new HelpDeskDetailPage(helpdeskBase, string.Empty));
+                    await Application.Current.MainPage.Navigation.PushAsync(new HelpDeskDetailPage(notificationHelpdesk, string.Empty));
                     Preferences.Set("RefreshContent", "Y");
                     Preferences.Set("NotificationSRID", string.Empty);
                 }
@@ -316,10 +316,10 @@ namespace MelteNo.HelpDesk
                 {
                     SupportExecutive = commonDomain.UserMasterLovDetails;
                     var usercode = Preferences.Get("UserCode", string.Empty);
-                    var supportsexecutive = SupportExecutive.IndexOf(SupportExecutive.FirstOrDefault(c => c.Code.ToUpper() == usercode.ToUpper()));
-                    if (supportsexecutive != -1)
+                    var executiveIndex = SupportExecutive.IndexOf(SupportExecutive.FirstOrDefault(c => c.Code.ToUpper() == usercode.ToUpper()));
+                    if (executiveIndex != -1)
                     {
-                        AutoSupportExecutive = new List<BaseMaster>() { SupportExecutive[supportsexecutive] };
+                        AutoSupportExecutive = new List<BaseMaster>() { SupportExecutive[executiveIndex] };
                     }
                 }
             }
@@ -891,7 +891,7 @@ namespace MelteNo.HelpDesk
             }
         }
 
-        HelpdeskBase helpdeskBase;
+        HelpdeskBase notificationHelpdesk;
 
         public async void LoadHelpdeskCalls(bool IsLoadOnDemand = false)
         {
@@ -941,9 +941,9 @@ namespace MelteNo.HelpDesk
                     stopWatch.Start();
                     var helpdeskData = await App.ServiceManager.GetHelpdeskCalls(helpdeskDomain, "GetHelpdeskDetails");
                     stopWatch.Stop();
-                    initialCall = stopWatch.Elapsed.ToString();
+                    initialCallTime = stopWatch.Elapsed.ToString();
                     stopWatch.Reset();
-                    Global.WriteLog($"LoadHelpdeskCalls - {initialCall}");
+                    Global.WriteLog($"LoadHelpdeskCalls - {initialCallTime}");
                     if (helpdeskData != null && helpdeskData.MobileHelpdeskDetails?.Count >= 0)
                     {
                         bool canLoadMore = true;
@@ -993,7 +993,7 @@ namespace MelteNo.HelpDesk
             catch (Exception ex)
             {
                 ShowBusyIndicator(false);
-                Global.WriteLog($"Lov Details - {lovTime}\nCG Ref Details - {cgRefTime}\nInitial Listing Data's - {initialCall}");
+                Global.WriteLog($"Lov Details - {lovTime}\nCG Ref Details - {cgRefTime}\nInitial Listing Data's - {initialCallTime}");
                 IsCallsVisible = HelpDeskCalls.Count > 0 ? false : true;
                 await Global.CommonAlertAsync(ex.Message);
             }
@@ -1237,15 +1237,13 @@ namespace MelteNo.HelpDesk
                             }
                             IsCallsVisible = false;
                         }
-                        int itemCount = HelpDeskCalls.Where(c => c.IsLoadonDemand == false).Count();
-                        TotalItems = itemCount.ToString();
+                        TotalItems = HelpDeskCalls.Where(c => c.IsLoadonDemand == false).Count().ToString();
                     }
                     else
                     {
                         IsCallsVisible = true;
                         HelpDeskCalls = new ObservableCollection<HelpdeskBase>();
-                        int itemCount = HelpDeskCalls.Where(c => c.IsLoadonDemand == false).Count();
-                        TotalItems = itemCount.ToString();
+                        TotalItems = HelpDeskCalls.Where(c => c.IsLoadonDemand == false).Count().ToString();
                         await Global.CommonAlertAsync(AppResources.NoRecordMsg);
                     }
                 }
@@ -1322,9 +1320,7 @@ namespace MelteNo.HelpDesk
                                 var helpdeskData = await App.ServiceManager.GetHelpdeskCalls(helpdeskDomain, "GetHelpdeskDetails");
                                 if (helpdeskData?.MobileHelpdeskDetails != null)
                                 {
-                                    List<HelpdeskBase> helpdeskDetails = new List<HelpdeskBase>();
-                                    helpdeskDetails = helpdeskData.MobileHelpdeskDetails;
-                                    HelpDeskCalls = new ObservableCollection<HelpdeskBase>(helpdeskDetails);
+                                    HelpDeskCalls = new ObservableCollection<HelpdeskBase>(helpdeskData.MobileHelpdeskDetails);
                                     IsFilterVisible = false;
                                     TotalItems = HelpDeskCalls.Where(c => c.IsLoadonDemand == false).Count().ToString();
                                 }

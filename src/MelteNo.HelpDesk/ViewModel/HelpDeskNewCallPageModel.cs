@@ -41,7 +41,7 @@ namespace MelteNo.HelpDesk
         {
             StatusString = "New";
             SeverityString = "Normal";
-            LoadHelpdeskbyID();
+            LoadLookupLists();
         }
 
         #endregion
@@ -49,9 +49,9 @@ namespace MelteNo.HelpDesk
         #region Private Methods
 
         /// <summary>
-        /// LoadHelpdeskbyID
+        /// Loads the support type, status and severity lists
         /// </summary>
-        private async void LoadHelpdeskbyID()
+        private async void LoadLookupLists()
         {
             try
             {
@@ -66,7 +66,7 @@ namespace MelteNo.HelpDesk
                    
                     if (App.LovCommonDomain != null && App.CGRefCommonDomain != null)
                     {
-                        ApplicationSupport = App.LovCommonDomain.SupportTypeMasterLovDetails != null ? App.LovCommonDomain.SupportTypeMasterLovDetails : null;
+                        ApplicationSupport = App.LovCommonDomain.SupportTypeMasterLovDetails;
 
                         if (App.CGRefCommonDomain.ReferenceCodeDetails != null)
                         {
@@ -91,11 +91,11 @@ namespace MelteNo.HelpDesk
         /// <returns></returns>
         public FileAttachment AttachmentHeader(string path)
         {
-            string _FileUniqueID = DependencyService.Get<IUtils>().GetDeviceId() + DateTime.Now.Ticks.ToString();
+            string fileUniqueId = DependencyService.Get<IUtils>().GetDeviceId() + DateTime.Now.Ticks.ToString();
             return new FileAttachment
             {
                 FileName = System.IO.Path.GetFileName(path),
-                FileUniqueID = _FileUniqueID,
+                FileUniqueID = fileUniqueId,
                 UserCode = Preferences.Get("UserCode",string.Empty),
                 Agency = Preferences.Get("UserAgency", string.Empty),
                 Path = path,
@@ -250,29 +250,29 @@ namespace MelteNo.HelpDesk
                                         if (Global.HasConnectivity)
                                         {
                                             //It will upload and retrive the attachement from service and bind to Attachment object
-                                            var _attachmenttype =  new FileAttachmentDomain
+                                            var uploadRequest =  new FileAttachmentDomain
                                             {
                                                 FileAttachmentDetails = new List<FileAttachment> { Attachments[Attachments.Count - 1] },
                                                 IsFromMobile = true
                                             };
 
-                                            List<FileAttachment> FileAttachmentDetails = null;
+                                            List<FileAttachment> savedAttachments = null;
                                             IsAttachments = Attachments.Count > 0 ? true : false;
 
                                             await Task.Run(async () =>
                                             {
-                                                FileAttachmentDetails = await App.ServiceManager.SaveLocalAttachment(_attachmenttype);
+                                                savedAttachments = await App.ServiceManager.SaveLocalAttachment(uploadRequest);
                                             });
                                            
-                                            if (FileAttachmentDetails?.Count > 0)
+                                            if (savedAttachments?.Count > 0)
                                             {
                                                 // For Finding the index of the attachments collection
                                                 var _Attachmentindex = Attachments.IndexOf(Attachments.FirstOrDefault(c => c.FileUniqueID ==
-                                                      FileAttachmentDetails[0].FileUniqueID));
+                                                      savedAttachments[0].FileUniqueID));
                                                 if (_Attachmentindex != -1)
                                                 {
                                                     var _path = Attachments[_Attachmentindex].Path;
-                                                    Attachments[_Attachmentindex] = FileAttachmentDetails[0];
+                                                    Attachments[_Attachmentindex] = savedAttachments[0];
                                                     Attachments[_Attachmentindex].FileImage = Global.ExtensionImage(_path,true);
                                                     Attachments[_Attachmentindex].Path = _path;
                                                     Attachments[_Attachmentindex].IsLocalAttachment = true;
@@ -380,10 +380,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(SupportTypeText))
                             {
-                                int _serviceTypeID = ApplicationSupport.FindIndex(c => c.DisplayName == SupportTypeText);
-                                if (_serviceTypeID != -1)
+                                int supportTypeIndex = ApplicationSupport.FindIndex(c => c.DisplayName == SupportTypeText);
+                                if (supportTypeIndex != -1)
                                 {
-                                    _request.SupportType = ApplicationSupport[_serviceTypeID];
+                                    _request.SupportType = ApplicationSupport[supportTypeIndex];
                                 }
                                 else
                                 {
@@ -402,10 +402,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(CategoryString))
                             {
-                                int _Category = Category.FindIndex(c => c.DisplayName == CategoryString);
-                                if (_Category != -1)
+                                int categoryIndex = Category.FindIndex(c => c.DisplayName == CategoryString);
+                                if (categoryIndex != -1)
                                 {
-                                    _request.Category = Category[_Category];
+                                    _request.Category = Category[categoryIndex];
                                 }
                                 else
                                 {
@@ -425,10 +425,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(SubCategoryString))
                             {
-                                int _SubCategory = SubCategory.FindIndex(c => c.DisplayName == SubCategoryString);
-                                if (_SubCategory != -1)
+                                int subCategoryIndex = SubCategory.FindIndex(c => c.DisplayName == SubCategoryString);
+                                if (subCategoryIndex != -1)
                                 {
-                                    _request.SubCategory = SubCategory[_SubCategory];
+                                    _request.SubCategory = SubCategory[subCategoryIndex];
                                 }
                                 else
                                 {
@@ -448,10 +448,10 @@ namespace MelteNo.HelpDesk
                             if (!string.IsNullOrEmpty(StatusString))
                             {
 
-                                int _statusID = Status.FindIndex(c => c.DisplayName == StatusString);
-                                if (_statusID != -1)
+                                int statusIndex = Status.FindIndex(c => c.DisplayName == StatusString);
+                                if (statusIndex != -1)
                                 {
-                                    _request.Status = Status[_statusID];
+                                    _request.Status = Status[statusIndex];
                                 }
                                 else
                                 {
@@ -470,10 +470,10 @@ namespace MelteNo.HelpDesk
                             if (!string.IsNullOrEmpty(SeverityString))
                             {
 
-                                int _severityID = Severity.FindIndex(c => c.DisplayName == SeverityString);
-                                if (_severityID != -1)
+                                int severityIndex = Severity.FindIndex(c => c.DisplayName == SeverityString);
+                                if (severityIndex != -1)
                                 {
-                                    _request.Severity = Severity[_severityID];
+                                    _request.Severity = Severity[severityIndex];
                                 }
                                 else
                                 {
@@ -491,10 +491,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(NatureString))
                             {
-                                int _natureID = Nature.FindIndex(c => c.DisplayName == NatureString);
-                                if (_natureID != -1)
+                                int natureIndex = Nature.FindIndex(c => c.DisplayName == NatureString);
+                                if (natureIndex != -1)
                                 {
-                                    _request.SupportNature = Nature[_natureID];
+                                    _request.SupportNature = Nature[natureIndex];
                                 }
                                 else
                                 {
@@ -512,10 +512,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(ApplicationString))
                             {
-                                int _applicationID = ApplicationType.FindIndex(c => c.DisplayName == ApplicationString);
-                                if (_applicationID != -1)
+                                int applicationIndex = ApplicationType.FindIndex(c => c.DisplayName == ApplicationString);
+                                if (applicationIndex != -1)
                                 {
-                                    _request.Application = ApplicationType[_applicationID];
+                                    _request.Application = ApplicationType[applicationIndex];
                                 }
                                 else
                                 {
@@ -533,10 +533,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(ModuleString))
                             {
-                                int _moduleID = Module.FindIndex(c => c.DisplayName == ModuleString);
-                                if (_moduleID != -1)
+                                int moduleIndex = Module.FindIndex(c => c.DisplayName == ModuleString);
+                                if (moduleIndex != -1)
                                 {
-                                    _request.Module = Module[_moduleID];
+                                    _request.Module = Module[moduleIndex];
                                 }
                                 else
                                 {
@@ -554,10 +554,10 @@ namespace MelteNo.HelpDesk
 
                             if (!string.IsNullOrEmpty(ProgramString))
                             {
-                                int _programID = Program.FindIndex(c => c.DisplayName == ProgramString);
-                                if (_programID != -1)
+                                int programIndex = Program.FindIndex(c => c.DisplayName == ProgramString);
+                                if (programIndex != -1)
                                 {
-                                    _request.Program = Program[_programID];
+                                    _request.Program = Program[programIndex];
                                 }
                                 else
                                 {
@@ -626,15 +626,15 @@ namespace MelteNo.HelpDesk
                                 if (Global.HasConnectivity)
                                 {
 
-                                    var obj = await App.ServiceManager.CreateHelpdeskDetails(domain);
+                                    var createResult = await App.ServiceManager.CreateHelpdeskDetails(domain);
 
-                                    if (obj != null && obj.Messages.Count > 0)
+                                    if (createResult != null && createResult.Messages.Count > 0)
                                     {
-                                        if (obj.Messages[0].Information == "Y")
+                                        if (createResult.Messages[0].Information == "Y")
                                         {
-                                            if (obj.MobileHelpdeskDetails.Count > 0)
+                                            if (createResult.MobileHelpdeskDetails.Count > 0)
                                             {
-                                                var _caseID = obj.MobileHelpdeskDetails[0].HelpdeskID;
+                                                var _caseID = createResult.MobileHelpdeskDetails[0].HelpdeskID;
                                                 result = Success = Resx.AppResources.ServiceRequestcreatedsuccess + " " + _caseID;
                                             }
                                             else
@@ -644,7 +644,7 @@ namespace MelteNo.HelpDesk
                                         }
                                         else
                                         {
-                                            result = Global.ValidateErrorString(obj.Messages);
+                                            result = Global.ValidateErrorString(createResult.Messages);
                                         }
                                     }
                                     else

@@ -51,12 +51,12 @@ namespace MelteNo.HelpDesk
             {
                 if (!string.IsNullOrEmpty(App.PlayerID) && Global.HasConnectivity)
                 {
-                    var resetResults = await App.ServiceManager.PushNotificationDetails(Global.DeviceInformation("Y"),
+                    var pushRegistrationResult = await App.ServiceManager.PushNotificationDetails(Global.DeviceInformation("Y"),
                             "CreatePushNotificationDetails");
 
-                    if (resetResults?.Messages[0].Information.ToLower() == "n")
+                    if (pushRegistrationResult?.Messages[0].Information.ToLower() == "n")
                     {
-                        await Global.CommonAlertAsync(Global.ValidateErrorString(resetResults?.Messages));
+                        await Global.CommonAlertAsync(Global.ValidateErrorString(pushRegistrationResult?.Messages));
                     }
                 }
             }
@@ -138,7 +138,7 @@ namespace MelteNo.HelpDesk
                                                     Xamarin.Essentials.Preferences.Set("LoginUserType", _Account.AuxiliaryDetail.UserMode);
                                                     Xamarin.Essentials.Preferences.Set("LoggedInUserName", _Account.BasicDetail.UserName);
                                                     Xamarin.Essentials.Preferences.Set("DisplayAgency", _Account.AccountFilter.User_Filter_3);
-                                                    Xamarin.Essentials.Preferences.Set("CacheKey", DateTime.Now.Ticks.ToString());//For Image Cachekey
+                                                    Xamarin.Essentials.Preferences.Set("CacheKey", DateTime.Now.Ticks.ToString());//key of the server's cache of listing pages
                                                     Device.BeginInvokeOnMainThread(async () =>
                                                     {
                                                         await Application.Current.MainPage.Navigation.PushAsync(new HelpDeskListingPage(false));
@@ -217,13 +217,13 @@ namespace MelteNo.HelpDesk
                     try
                     {
                         var emailList = new List<string>() { "support@helpdesk-vendor.example" };
-                        var Message = new EmailMessage
+                        var email = new EmailMessage
                         {
                             Subject = AppResources.Newregistration,
                             Body = AppResources.NewRegBodyText,
                             To = emailList,
                         };
-                        await Email.ComposeAsync(Message);
+                        await Email.ComposeAsync(email);
                     }
                     catch (FeatureNotSupportedException nsEx)
                     {
@@ -248,13 +248,13 @@ namespace MelteNo.HelpDesk
                     try
                     {
                         var emailList = new List<string>() { "support@helpdesk-vendor.example" };
-                        var Message = new EmailMessage
+                        var email = new EmailMessage
                         {
                             Subject = AppResources.ForgotSubjectText,
                             Body = AppResources.ForgotBodyText,
                             To = emailList,
                         };
-                        await Email.ComposeAsync(Message);
+                        await Email.ComposeAsync(email);
                     }
                     catch (FeatureNotSupportedException nsEx)
                     {
