@@ -34,7 +34,7 @@ namespace MelteNo.HelpDesk
 
             InitializeComponent();
 
-            var latestTelerikFontExampleFont = TelerikFont.UseEmbeddedFontProperty;
+            var telerikFontProperty = TelerikFont.UseEmbeddedFontProperty;
             Global.LoadXML();
 
             if (!string.IsNullOrEmpty(Preferences.Get("Username", string.Empty)) && !string.IsNullOrEmpty(Preferences.Get("Password", string.Empty)) && !string.IsNullOrEmpty(Preferences.Get("Token", string.Empty)))

@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for Xamarin: Telerik.XamarinForms.Common (TelerikFont) and the Common.Http namespace.
+// Stand-in for Telerik UI for Xamarin: Telerik.XamarinForms.Common (TelerikFont).
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Common
@@ -8,10 +8,4 @@ namespace Telerik.XamarinForms.Common
         public static readonly BindableProperty UseEmbeddedFontProperty =
             BindableProperty.CreateAttached("UseEmbeddedFont", typeof(bool), typeof(TelerikFont), false);
     }
-}
-
-namespace Telerik.XamarinForms.Common.Http
-{
-    // The app names this namespace in a using; nothing of it is called.
-    internal static class HttpNamespace { }
 }
