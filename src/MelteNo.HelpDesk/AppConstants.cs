@@ -1,13 +1,13 @@
 namespace MelteNo.HelpDesk
 {
-    // Names and codes that the pages share; each equals the literal the other files use for the same thing.
+    // Names and codes that the pages share.
     public static class AppConstants
     {
         // Preferences keys
         public const string UserCode = "UserCode", UserAgency = "UserAgency", LoginUserType = "LoginUserType", Username = "Username",
             AuxilaryUsername = "AuxilaryUsername", CacheKey = "CacheKey", RefreshContent = "RefreshContent";
 
-        // user modes and answer flags
+        // user modes, answer flags and the attachment type
         public const string UUserMode = "U", EUserMode = "E", N = "N", YMessage = "Y", A = "A";
         public const string MobileApplicationType = "M", GetFlag = "G";
 

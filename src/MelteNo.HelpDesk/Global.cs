@@ -256,10 +256,10 @@ namespace MelteNo.HelpDesk
         /// <returns></returns>
         public static StoreVideoOptions VideoOptions()
         {
-            string photoName = DateTime.Now.ToString("ddMMyyyyhhMMss");
+            string videoName = DateTime.Now.ToString("ddMMyyyyhhMMss");
             var options = new StoreVideoOptions
             {
-                Name = photoName,
+                Name = videoName,
                 CompressionQuality = 40,
                 Quality = VideoQuality.Medium,
                 SaveToAlbum = true
@@ -346,12 +346,12 @@ namespace MelteNo.HelpDesk
         /// Common Attachment Validation
         /// </summary>
         /// <returns></returns>
-        public static bool ValidateAttachment(FileAttachment attachments)
+        public static bool ValidateAttachment(FileAttachment attachment)
         {
             try
             {
                 string[] types = App.Configuration.AllowedFileTypes.Split(';');
-                FileInfo fileInfo = new FileInfo(attachments.Path);
+                FileInfo fileInfo = new FileInfo(attachment.Path);
                 string extension = fileInfo.Extension.ToLower();
 
                 if (types.Any(extension.Contains))

@@ -46,21 +46,21 @@ namespace MelteNo.HelpDesk
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
-            string bodyData = string.Empty;
+            string credentials = string.Empty;
             string functionName = "API/lOGINSERVICE";
             string language = System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
 
             if (Xamarin.Forms.Device.RuntimePlatform == "Android")
             {
-                bodyData = UserName + ";" + Password + ";" + Deviceid + ";" + language + ";" + "blue" + ";" + TimeZoneInfo.Local.Id + ";" + "M";
+                credentials = UserName + ";" + Password + ";" + Deviceid + ";" + language + ";" + "blue" + ";" + TimeZoneInfo.Local.Id + ";" + "M";
             }
             else
             {
-                bodyData = UserName + ";" + Password + ";" + Deviceid + ";" + language + ";" + "blue" + ";" + Xamarin.Forms.DependencyService.Get<IUtils>().GetTimeZone() + ";" + "M";
+                credentials = UserName + ";" + Password + ";" + Deviceid + ";" + language + ";" + "blue" + ";" + Xamarin.Forms.DependencyService.Get<IUtils>().GetTimeZone() + ";" + "M";
             }
-            bodyData = EncryptDecrypt.EncryptString(bodyData, "Test");
+            credentials = EncryptDecrypt.EncryptString(credentials, "Test");
             var param = JsonConvert.SerializeObject(new string[] { "Login" });
-            Account account = await DataAccessPost<Account>(functionName, param, bodyData);
+            Account account = await DataAccessPost<Account>(functionName, param, credentials);
             stopWatch.Stop();
             Global.WriteLog("\nLogin Service call = " + stopWatch.Elapsed.ToString());
             stopWatch.Reset();
@@ -274,12 +274,12 @@ namespace MelteNo.HelpDesk
             string functionName = "api/CacheService";
             var header = Xamarin.Essentials.Preferences.Get("Token", string.Empty);
             var param = JsonConvert.SerializeObject(new string[] { "RemoveServerCache", JsonConvert.SerializeObject(cacheKeys, Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) }, Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-            bool _common = await DataAccessPost<bool>(functionName, param, header);
+            bool isRemoved = await DataAccessPost<bool>(functionName, param, header);
 
             stopWatch.Stop();
             Global.WriteLog("\nRemoveServerCache Service call = " + stopWatch.Elapsed.ToString());
             stopWatch.Reset();
-            return _common;
+            return isRemoved;
 
         }
 
@@ -400,7 +400,7 @@ namespace MelteNo.HelpDesk
                     using (var decompressedStream = new GZipStream(stream, CompressionMode.Decompress))
                     using (var sr = new StreamReader(decompressedStream))
                     {
-                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd().ToString(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                     }
                 }
                 else
@@ -435,7 +435,7 @@ namespace MelteNo.HelpDesk
                     using (var stream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     using (var sr = new StreamReader(stream))
                     {
-                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd().ToString(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                     }
                 }
                 else
@@ -447,7 +447,7 @@ namespace MelteNo.HelpDesk
             }
         }
 
-        public async Task<T> DataAccessGet<T>(string bodyData, string header)
+        public async Task<T> DataAccessGet<T>(string relativeUrl, string header)
         {
             try
             {
@@ -457,7 +457,7 @@ namespace MelteNo.HelpDesk
                 httpClient.Timeout = TimeSpan.FromSeconds(180);
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
                 BaseAddress = App.UserMode == "U" ? App.Configuration.UserBaseAddress : App.Configuration.ExecutiveBaseAddress;
-                var uri = BaseAddress + bodyData;
+                var uri = BaseAddress + relativeUrl;
                 httpClient.DefaultRequestHeaders.TryAddWithoutValidation("token", header);
                 using HttpResponseMessage response = await httpClient.GetAsync(uri);
 
@@ -467,7 +467,7 @@ namespace MelteNo.HelpDesk
                     using (var decompressedStream = new GZipStream(stream, CompressionMode.Decompress))
                     using (var sr = new StreamReader(decompressedStream))
                     {
-                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd().ToString(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                     }
                 }
                 else
@@ -499,7 +499,7 @@ namespace MelteNo.HelpDesk
                     using (var decompressedStream = new GZipStream(stream, CompressionMode.Decompress))
                     using (var sr = new StreamReader(decompressedStream))
                     {
-                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd().ToString(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                        return JsonConvert.DeserializeObject<T>(sr.ReadToEnd(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                     }
                 }
                 else { throw (new Exception(response.ReasonPhrase)); }

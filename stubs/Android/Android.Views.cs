@@ -49,12 +49,6 @@ namespace Android.Graphics.Drawables
     }
 }
 
-namespace Android.Media
-{
-    // AndroidUtils imports Android.Media without using a type of it: the namespace exists.
-    internal static class Namespace { }
-}
-
 namespace Android.Views
 {
     [Flags]

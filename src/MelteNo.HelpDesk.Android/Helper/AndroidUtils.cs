@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Media;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
@@ -188,57 +187,57 @@ namespace MelteNo.HelpDesk.Droid.Helper
                 {
                     uri = FileProvider.GetUriForFile(Forms.Context, Forms.Context.ApplicationContext.PackageName + ".fileprovider", file);
                 }
-                if (url.ToString().Contains(".doc") || url.ToString().Contains(".docx"))
+                if (url.Contains(".doc") || url.Contains(".docx"))
                 {
                     // Word document
                     intent.SetDataAndType(uri, "application/msword");
                 }
-                else if (url.ToString().Contains(".pdf"))
+                else if (url.Contains(".pdf"))
                 {
                     // PDF file
                     intent.SetDataAndType(uri, "application/pdf");
                 }
-                else if (url.ToString().Contains(".ppt") || url.ToString().Contains(".pptx"))
+                else if (url.Contains(".ppt") || url.Contains(".pptx"))
                 {
                     // Powerpoint file
                     intent.SetDataAndType(uri, "application/vnd.ms-powerpoint");
                 }
-                else if (url.ToString().Contains(".xls") || url.ToString().Contains(".xlsx") || url.ToString().Contains(".csv"))
+                else if (url.Contains(".xls") || url.Contains(".xlsx") || url.Contains(".csv"))
                 {
                     // Excel file
                     intent.SetDataAndType(uri, "application/vnd.ms-excel");
                 }
-                else if (url.ToString().Contains(".zip") || url.ToString().Contains(".rar"))
+                else if (url.Contains(".zip") || url.Contains(".rar"))
                 {
                     // Archive file
                     intent.SetDataAndType(uri, "application/zip");
                 }
-                else if (url.ToString().Contains(".rtf"))
+                else if (url.Contains(".rtf"))
                 {
                     // RTF file
                     intent.SetDataAndType(uri, "application/rtf");
                 }
-                else if (url.ToString().Contains(".wav") || url.ToString().Contains(".mp3"))
+                else if (url.Contains(".wav") || url.Contains(".mp3"))
                 {
                     // Audio file
                     intent.SetDataAndType(uri, "audio/x-wav");
                 }
-                else if (url.ToString().Contains(".gif"))
+                else if (url.Contains(".gif"))
                 {
                     // GIF file
                     intent.SetDataAndType(uri, "image/gif");
                 }
-                else if (url.ToString().Contains(".jpg") || url.ToString().Contains(".jpeg") || url.ToString().Contains(".png") || url.ToString().Contains(".bmp"))
+                else if (url.Contains(".jpg") || url.Contains(".jpeg") || url.Contains(".png") || url.Contains(".bmp"))
                 {
                     // Image file
                     intent.SetDataAndType(uri, "image/jpeg");
                 }
-                else if (url.ToString().Contains(".txt"))
+                else if (url.Contains(".txt"))
                 {
                     // Text file
                     intent.SetDataAndType(uri, "text/plain");
                 }
-                else if (url.ToString().Contains(".3gp") || url.ToString().Contains(".mpg") || url.ToString().Contains(".mpeg") || url.ToString().Contains(".mpe") || url.ToString().Contains(".mp4") || url.ToString().Contains(".avi") || url.ToString().Contains(".flv") || url.ToString().Contains(".wmv") || url.ToString().Contains(".svi") || url.ToString().Contains(".3g2") || url.ToString().Contains(".m4v"))
+                else if (url.Contains(".3gp") || url.Contains(".mpg") || url.Contains(".mpeg") || url.Contains(".mpe") || url.Contains(".mp4") || url.Contains(".avi") || url.Contains(".flv") || url.Contains(".wmv") || url.Contains(".svi") || url.Contains(".3g2") || url.Contains(".m4v"))
                 {
                     // Video files
                     intent.SetDataAndType(uri, "video/*");
@@ -265,7 +264,6 @@ namespace MelteNo.HelpDesk.Droid.Helper
         {
             try
             {
-                byte[] data = content;
                 filenamestring = filenamestring.Replace('/', '_');
                 App._dir = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory + Java.IO.File.Separator + Resx.AppResources.AppName);
                 if (App._dir.Exists())
@@ -280,14 +278,13 @@ namespace MelteNo.HelpDesk.Droid.Helper
                 path = Convert.ToString(App._dir);
 
                 filenamestring = System.IO.Path.Combine(path, filenamestring);
-                var fl = new System.IO.FileInfo(filenamestring);
                 if (System.IO.File.Exists(filenamestring))
                 {
                     System.IO.File.Delete(filenamestring);
                 }
                 using (var output = new Java.IO.FileOutputStream(filenamestring))
                 {
-                    await output.WriteAsync(data);
+                    await output.WriteAsync(content);
                 }
                 if (IsopenFile == true)
                     OpenFile(filenamestring);
@@ -347,13 +344,13 @@ namespace MelteNo.HelpDesk.Droid.Helper
         {
             try
             {
-                var builder = new AlertDialog.Builder(Forms.Context, Resource.Style.Theme_Holo_Dialog_Alert).Create();
-                builder.SetTitle(title);
-                builder.SetIcon(Resource.Drawable.helpdesk);
-                builder.SetMessage(message);
-                builder.SetCancelable(false);
-                builder.SetButton("OK", (c, ev) => { });
-                builder.Show();
+                var dialog = new AlertDialog.Builder(Forms.Context, Resource.Style.Theme_Holo_Dialog_Alert).Create();
+                dialog.SetTitle(title);
+                dialog.SetIcon(Resource.Drawable.helpdesk);
+                dialog.SetMessage(message);
+                dialog.SetCancelable(false);
+                dialog.SetButton("OK", (c, ev) => { });
+                dialog.Show();
             }
             catch (Exception)
             {
@@ -425,15 +422,15 @@ namespace MelteNo.HelpDesk.Droid.Helper
         public Task<bool> CustomDisplayAlert(string title, string content, string positive, string negative)
         {
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
-            var AlertDialog = new Android.App.AlertDialog.Builder(Forms.Context);
-            AlertDialog.SetTitle(title);
-            AlertDialog.SetMessage(content);
-            AlertDialog.SetCancelable(false);
-            AlertDialog.SetPositiveButton(positive.ToString(), delegate (object senderAlert, DialogClickEventArgs args) { tcs.SetResult(true); });
-            AlertDialog.SetNegativeButton(negative.ToString(), delegate (object sender, DialogClickEventArgs e) { tcs.SetResult(false); });
+            var builder = new Android.App.AlertDialog.Builder(Forms.Context);
+            builder.SetTitle(title);
+            builder.SetMessage(content);
+            builder.SetCancelable(false);
+            builder.SetPositiveButton(positive, delegate (object senderAlert, DialogClickEventArgs args) { tcs.SetResult(true); });
+            builder.SetNegativeButton(negative, delegate (object sender, DialogClickEventArgs e) { tcs.SetResult(false); });
             Device.BeginInvokeOnMainThread(() =>
             {
-                AlertDialog.Show();
+                builder.Show();
             });
             return tcs.Task;
         }

@@ -22,8 +22,8 @@ namespace MelteNo.HelpDesk
         {
             if (PropertyChanged != null)
             {
-                var handler = new PropertyChangedEventArgs(propertyName);
-                PropertyChanged(this, handler);
+                var eventArgs = new PropertyChangedEventArgs(propertyName);
+                PropertyChanged(this, eventArgs);
             }
         }
 

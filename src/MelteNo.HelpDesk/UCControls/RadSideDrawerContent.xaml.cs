@@ -13,13 +13,13 @@ namespace MelteNo.HelpDesk.UCControls
     public partial class RadSideDrawerContent : StackLayout
     {
         bool IsClicked = false;
-        public static readonly BindableProperty IsNotificationVisibleProperty = BindableProperty.Create(
+        public static readonly BindableProperty IsNotificationHistoryVisibleProperty = BindableProperty.Create(
             propertyName: "IsNotificationHistoryVisible",
             returnType: typeof(bool),
             declaringType: typeof(RadSideDrawerContent),
             defaultValue: false,
             defaultBindingMode: BindingMode.OneWay,
-            propertyChanged: IsNotificationVisibleChanged);
+            propertyChanged: IsNotificationHistoryVisibleChanged);
 
         public event EventHandler NotificationClicked;
         public RadSideDrawerContent()
@@ -203,11 +203,11 @@ namespace MelteNo.HelpDesk.UCControls
 
         public bool IsNotificationHistoryVisible
         {
-            get { return (bool)GetValue(IsNotificationVisibleProperty); }
-            set { SetValue(IsNotificationVisibleProperty, value); }
+            get { return (bool)GetValue(IsNotificationHistoryVisibleProperty); }
+            set { SetValue(IsNotificationHistoryVisibleProperty, value); }
         }
 
-        static void IsNotificationVisibleChanged(BindableObject bindable, object oldValue, object newValue)
+        static void IsNotificationHistoryVisibleChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (!(bindable is RadSideDrawerContent control))
             {

@@ -53,7 +53,7 @@ namespace MelteNo.HelpDesk.UCControls
                 popup.IsOpen = false;
                 popup.AnimationDuration = 0;
 
-                List<OptionsMenu> notificationItem = new List<OptionsMenu>
+                List<OptionsMenu> menuItems = new List<OptionsMenu>
                 {
                     new OptionsMenu
                     {
@@ -61,7 +61,7 @@ namespace MelteNo.HelpDesk.UCControls
                         Name = Resx.AppResources.CategoryDetailChangeText,
                     }
                 };
-                notificationItems.ItemsSource = notificationItem;
+                notificationItems.ItemsSource = menuItems;
             }
             catch (System.Exception)
             {

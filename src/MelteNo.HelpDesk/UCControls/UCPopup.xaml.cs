@@ -70,14 +70,14 @@ namespace MelteNo.HelpDesk.UCControls
         }
         private void NotificationItems_ItemTapped(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            OptionsMenu obj = null;
+            OptionsMenu selectedItem = null;
             if (null != sender)
             {
-                obj = e.Item as OptionsMenu;
+                selectedItem = e.Item as OptionsMenu;
             }
             if (null != PopupClicked)
             {
-                PopupClicked.Invoke(null, obj.Name);
+                PopupClicked.Invoke(null, selectedItem.Name);
 
             }
             popup.IsOpen = false;
@@ -103,13 +103,13 @@ namespace MelteNo.HelpDesk.UCControls
             {
                 if(App.UserMode == "E")
                 {
-                    List<OptionsMenu> obj = new List<OptionsMenu>();
+                    List<OptionsMenu> menuItems = new List<OptionsMenu>();
                    
-                    obj.Add(new OptionsMenu {
+                    menuItems.Add(new OptionsMenu {
                         Image = "ic_categorychange.png",
                         Name = AppResources.CategoryDetailChangeText,
                     });
-                    control.notificationItems.ItemsSource = obj;
+                    control.notificationItems.ItemsSource = menuItems;
                     control.notificationItems.IsVisible = true;
 
                 }
