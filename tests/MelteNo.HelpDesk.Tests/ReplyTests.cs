@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MelteNo.HelpDesk.Tests
 {
-    /// <summary>Replies on the call detail page (issue 7, jobs 4-6); each test runs on a fresh server store and leaves a fresh one.</summary>
+    /// <summary>Replies on the call detail page; each test runs on a fresh server store and leaves a fresh one.</summary>
     [Collection("server")]
     public class ReplyTests : IDisposable
     {
