@@ -327,8 +327,8 @@ namespace MelteNo.HelpDesk
                 }
                 else if (e.Action == NotifyCollectionChangedAction.Remove)
                 {
-                    var addedSupportTypes = e.OldItems.OfType<BaseMaster>().ToList();
-                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category.Where(c => c.CharValue1 == addedSupportTypes.FirstOrDefault().KeyString)))
+                    var removedSupportTypes = e.OldItems.OfType<BaseMaster>().ToList();
+                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.Category.Where(c => c.CharValue1 == removedSupportTypes.FirstOrDefault().KeyString)))
                     {
                         this.helpDeskListingPageModel.Category.Remove(basemaster);
                         if (this.category.Tokens.Count > 0)
@@ -401,8 +401,8 @@ namespace MelteNo.HelpDesk
                 }
                 else if (e.Action == NotifyCollectionChangedAction.Remove)
                 {
-                    var addedSupportTypes = e.OldItems.OfType<BaseMaster>().ToList();
-                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.SubCategory.Where(c => c.CharValue3 == addedSupportTypes.FirstOrDefault().KeyString)))
+                    var removedCategories = e.OldItems.OfType<BaseMaster>().ToList();
+                    foreach (var basemaster in new List<BaseMaster>(this.helpDeskListingPageModel.SubCategory.Where(c => c.CharValue3 == removedCategories.FirstOrDefault().KeyString)))
                     {
                         this.helpDeskListingPageModel.SubCategory.Remove(basemaster);
                         this.subCategory.Tokens.Remove(basemaster);
