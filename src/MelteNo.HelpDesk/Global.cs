@@ -124,13 +124,17 @@ namespace MelteNo.HelpDesk
                 {
                     if (message.Display == true)
                     {
+                        if (!string.IsNullOrEmpty(error))
+                        {
+                            error += "\n\n";
+                        }
                         if (!string.IsNullOrEmpty(message.Solution) && !string.IsNullOrEmpty(message.Information))
                         {
-                            error = message.Information + "\n\n" + message.Solution;
+                            error += message.Information + "\n\n" + message.Solution;
                         }
                         else
                         {
-                            error = !string.IsNullOrEmpty(message.Solution) ? message.Solution : message.Information;
+                            error += !string.IsNullOrEmpty(message.Solution) ? message.Solution : message.Information;
                         }
                     }
                 }
@@ -256,7 +260,7 @@ namespace MelteNo.HelpDesk
         /// <returns></returns>
         public static StoreVideoOptions VideoOptions()
         {
-            string videoName = DateTime.Now.ToString("ddMMyyyyhhMMss");
+            string videoName = DateTime.Now.ToString("ddMMyyyyHHmmss");
             var options = new StoreVideoOptions
             {
                 Name = videoName,

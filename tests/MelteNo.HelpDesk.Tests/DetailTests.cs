@@ -40,6 +40,12 @@ namespace MelteNo.HelpDesk.Tests
                 call.Severity.DisplayName, AppConstants.SeverityHigh, call.Occurrence.DisplayName, AppConstants.OccuranceFirst,
                 call.ShortDescription, call.Description, call.RequestUser.Code })
                 Assert.Contains(value, details);
+
+            // a call without responses opens on its details, with no empty-responses text over them
+            var unanswered = Store.Calls.First(c => c.RequestUser.Code == "USER1" && !Store.Responses.Any(r => r.HelpdeskKey == c.Key));
+            var opened = Phone.Do("back", $"type serviceentry {unanswered.HelpdeskID}", "tap Search", "tap helpDeskItems 1", "show");
+            Assert.Contains(unanswered.Description, opened);
+            Assert.DoesNotContain($"Label \"{AppResources.NoRecordMsg}\"", opened);
         }
 
         [Fact]

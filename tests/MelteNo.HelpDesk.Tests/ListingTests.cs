@@ -69,7 +69,9 @@ namespace MelteNo.HelpDesk.Tests
             Assert.Contains("[2] " + AppResources.LoadMore, byTicket);
 
             Assert.Contains($"ALERT {AppResources.HelpDesk}: {AppResources.NoRecordMsg}", Phone.Do("type ticketentry TCK-0000", "tap Search"));
-            Assert.Contains("Label \"0\"", Phone.Do("answer OK", "show"));
+            var none = Phone.Do("answer OK", "show");
+            Assert.Contains("Label \"0\"", none);
+            Assert.Contains($"Label \"{AppResources.NoRecordMsg}\"", none);
         }
 
         [Fact]

@@ -36,6 +36,9 @@ namespace MelteNo.HelpDesk.Tests
 
             Assert.Contains($"ALERT {AppResources.HelpDesk}: {AppResources.NoRecordMsg}", SignInHere());
             Assert.Equal(string.Empty, Preferences.Get("NotificationSRID", "unset"));
+            var listing = Phone.Do("answer OK", "show");     // no detail page of an empty call, the user's listing instead
+            Assert.StartsWith("HelpDeskListingPage", listing);
+            Assert.Contains(" HD1031 |", listing);
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace MelteNo.HelpDesk.Tests
             Attach(AppConstants.MediaDocument, File("invoice.pdf"));
             Attach(AppConstants.MediaAudio, File("voice.mp3"));
             Assert.Equal(6, Store.Uploads.Count);                                                    // SaveLocalAttachment
+            Assert.Equal("application/pdf", Store.Uploads.Values.Single(u => u.Info.FileName == "invoice.pdf").Info.ContentType);
 
             var form = Phone.Do("tap Delete_Tapped", "show");                                      // the newest row: voice.mp3
             Assert.DoesNotContain("voice.mp3", form);

@@ -319,7 +319,7 @@ namespace MelteNo.HelpDesk
                 }
                 else
                 {
-                    return "#ffc605";
+                    return "ic_status_new.png";
                 }
             }
 

@@ -103,14 +103,15 @@ namespace MelteNo.HelpDesk
         private void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
             SKCanvas canvas = args.Surface.Canvas;
-            SKPaint paint = new SKPaint()
+            using SKPathEffect dash = SKPathEffect.CreateDash(new float[] { 10, 10 }, 20);
+            using SKPaint paint = new SKPaint()
             {
                 Style = SKPaintStyle.Stroke,
                 Color = Color.FromHex("#ACADAF").ToSKColor(),
                 StrokeWidth = 8,
-                PathEffect = SKPathEffect.CreateDash(new float[] { 10, 10 }, 20),
+                PathEffect = dash,
             };
-            SKPath path = new SKPath();
+            using SKPath path = new SKPath();
             canvas.Clear();
             path.LineTo(args.Info.Width, args.Info.Height);
             canvas.DrawPath(path, paint);
@@ -197,7 +198,7 @@ namespace MelteNo.HelpDesk
                 if (selectedItem.DisplayName == "Not Specified")
                 {
                     helpDeskDetailPageModel.CategoryItems = App.LovCommonDomain?.CategoryMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
-                    helpDeskDetailPageModel.ACSearchCategory = helpDeskDetailPageModel.CategoryItems[0].DisplayName;
+                    helpDeskDetailPageModel.ACSearchCategory = helpDeskDetailPageModel.CategoryItems.FirstOrDefault()?.DisplayName;
                     helpDeskDetailPageModel.NatureItems = App.LovCommonDomain?.SupportNatureMasterLovDetails.Where(c => c.CharValue1 == selectedItem.KeyString).ToList();
                     helpDeskDetailPageModel.ACSearchNature = "Not Specified";
                 }
@@ -216,8 +217,9 @@ namespace MelteNo.HelpDesk
                     });
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Global.CommonAlertAsync(ex.Message);
             }
         }
 
@@ -289,8 +291,9 @@ namespace MelteNo.HelpDesk
                     });
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Global.CommonAlertAsync(ex.Message);
             }
         }
         //Subcategory event

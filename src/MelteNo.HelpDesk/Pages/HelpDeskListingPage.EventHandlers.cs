@@ -267,9 +267,9 @@ namespace MelteNo.HelpDesk
                     helpDeskListingPageModel.IsFilterApplied = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Global.CommonAlertAsync(ex.Message);
             }
         }
 

@@ -148,9 +148,11 @@ namespace MelteNo.HelpDesk
                 this.helpDeskListingPageModel.ShowBusyIndicator(false);
                 this.dragView.IsEnabled = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.helpDeskListingPageModel.ShowBusyIndicator(false);
                 this.dragView.IsEnabled = true;
+                await Global.CommonAlertAsync(ex.Message);
             }
         }
 
@@ -411,8 +413,9 @@ namespace MelteNo.HelpDesk
                     this.helpDeskListingPageModel.IsFilterApplied = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Global.CommonAlertAsync(ex.Message);
             }
         }
 

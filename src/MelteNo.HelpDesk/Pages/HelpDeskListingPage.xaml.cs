@@ -150,15 +150,16 @@ namespace MelteNo.HelpDesk
                 SKCanvas canvas = surface.Canvas;
 
                 float[] dashArray = { 10, 10 }; // Dash and Space
-                SKPaint paint = new SKPaint()
+                using SKPathEffect dash = SKPathEffect.CreateDash(dashArray, 20);
+                using SKPaint paint = new SKPaint()
                 {
                     Style = SKPaintStyle.Stroke,
                     Color = Xamarin.Forms.Color.FromHex("#ACADAF").ToSKColor(),
                     StrokeWidth = 8,
                     StrokeCap = SKStrokeCap.Butt,
-                    PathEffect = SKPathEffect.CreateDash(dashArray, 20),
+                    PathEffect = dash,
                 };
-                SKPath path = new SKPath();
+                using SKPath path = new SKPath();
             
                 canvas.Clear();
                 path.LineTo(info.Width, info.Height);

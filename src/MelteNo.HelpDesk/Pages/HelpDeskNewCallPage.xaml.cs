@@ -129,10 +129,10 @@ namespace MelteNo.HelpDesk
                 if (objBasemaster.DisplayName == "Not Specified")
                 {
                     helpDeskNewCallPageModel.Category = App.LovCommonDomain?.CategoryMasterLovDetails?.Where(c => c.CharValue1 == objBasemaster.KeyString).ToList();
-                    helpDeskNewCallPageModel.CategoryString= helpDeskNewCallPageModel.Category[0].DisplayName;
+                    helpDeskNewCallPageModel.CategoryString= helpDeskNewCallPageModel.Category.FirstOrDefault()?.DisplayName;
 
-                    helpDeskNewCallPageModel.SubCategory = App.LovCommonDomain?.SubCategoryMasterLovDetails?.Where(c => c.CharValue1 == helpDeskNewCallPageModel.Category[0].KeyString).ToList();
-                    helpDeskNewCallPageModel.SubCategoryString= helpDeskNewCallPageModel.SubCategory[0].DisplayName;
+                    helpDeskNewCallPageModel.SubCategory = App.LovCommonDomain?.SubCategoryMasterLovDetails?.Where(c => c.CharValue1 == helpDeskNewCallPageModel.Category.FirstOrDefault()?.KeyString).ToList();
+                    helpDeskNewCallPageModel.SubCategoryString= helpDeskNewCallPageModel.SubCategory.FirstOrDefault()?.DisplayName;
 
                     helpDeskNewCallPageModel.Nature = App.LovCommonDomain?.SupportNatureMasterLovDetails.Where(c => c.CharValue1 == objBasemaster.KeyString).ToList();
                     helpDeskNewCallPageModel.ApplicationType= App.LovCommonDomain?.ApplicationMasterLovDetails?.Where(c => c.CharValue1 == objBasemaster.KeyString).ToList();
@@ -236,7 +236,7 @@ namespace MelteNo.HelpDesk
             }
             catch (System.Exception ex)
             {
-
+                Global.CommonAlertAsync(ex.Message);
             }
         }
 

@@ -65,6 +65,7 @@ namespace MelteNo.HelpDesk.UCControls
             }
             catch (System.Exception)
             {
+                throw;
             }
 
         }

@@ -147,7 +147,7 @@ namespace MelteNo.HelpDesk
                         {
                             await Global.LoadLovDetails();
                         }
-                        GetHelpdeskDetail();
+                        await GetHelpdeskDetail();
                         ResponseTypeString = App.UserMode == AppConstants.UUserMode ? "User Response" : string.Empty;
                         IsResponseTypeEnabled = App.UserMode == AppConstants.UUserMode ? false : true;
                         Response = App.CGRefCommonDomain != null ? App.CGRefCommonDomain.ReferenceCodeDetails.Where(c => c.Description == "T_LT_HD_RESPONSE_TEMPLATE.HRT_RESPONSE_TYPE").ToList() : new List<ReferenceCodes>();
@@ -175,7 +175,7 @@ namespace MelteNo.HelpDesk
         /// <summary>
         /// GetHelpdeskDetail
         /// </summary>
-        public async void GetHelpdeskDetail()
+        public async Task GetHelpdeskDetail()
         {
 
             try
@@ -309,13 +309,13 @@ namespace MelteNo.HelpDesk
                     {                     
                         HelpdeskResponses = new ObservableCollection<HelpdeskResponseBase>(helpdeskDomainResponse.MobileHelpdeskResponseDetails);
                         HelpdeskResponses.ToList().Where(l => l.ResponseType.Code == AppConstants.XResponseTypeCode).All(i => HelpdeskResponses.Remove(i));
-                        IsNoResponseVisible=HelpdeskResponses.Count>0?false:true;
-                        IsResponseListVisible = !IsNoResponseVisible;
+                        IsNoResponseVisible = HelpdeskResponses.Count == 0 && ResponseTabColor == AppConstants.EditTabColor;
+                        IsResponseListVisible = HelpdeskResponses.Count > 0 && ResponseTabColor == AppConstants.EditTabColor;
                     }
                     else
                     {
-                        IsNoResponseVisible = true;
-                        IsResponseListVisible = !IsNoResponseVisible;
+                        IsNoResponseVisible = ResponseTabColor == AppConstants.EditTabColor;
+                        IsResponseListVisible = false;
                         if (helpdeskDomainResponse.Messages.Count > 0 && helpdeskDomainResponse.Messages[0].Information == AppConstants.N)
                         {
                             await Global.CommonAlertAsync(Global.ValidateErrorString(helpdeskDomainResponse.Messages));
@@ -512,7 +512,7 @@ namespace MelteNo.HelpDesk
                 
                 FileBase64String = Convert.ToBase64String(System.IO.File.ReadAllBytes(path)),                
                 ContentLength = System.IO.File.ReadAllBytes(path).Length,
-                ContentType = System.IO.Path.GetFileName(path),
+                ContentType = MimeTypes.GetMimeType(path),
                 RecordStatus = RecordStatus.Added,
                 FileType = System.IO.Path.GetExtension(path),
                 AttachmentType = AppConstants.A,
@@ -1125,7 +1125,7 @@ namespace MelteNo.HelpDesk
                                         }                                        
                                     }
                                     IsPulltoRefreshBusy = true;
-                                    GetHelpdeskDetail();
+                                    await GetHelpdeskDetail();
                                     Preferences.Set(AppConstants.RefreshContent, AppConstants.YMessage);                                   
                                     IsPulltoRefreshBusy = false;
                                     ResponseDetail = string.Empty;
@@ -1430,10 +1430,11 @@ namespace MelteNo.HelpDesk
         {
             try
             {
-                await Task.Run(() =>
+                await Task.Run(async () =>
                 {
                     IsPulltoRefreshBusy = true;                 
-                    GetHelpdeskDetail();
+                    await GetHelpdeskDetail();
+                    await GetResponse();
                 });
                 IsPulltoRefreshBusy = false;
             }

@@ -84,7 +84,7 @@ namespace MelteNo.HelpDesk
 
         public async Task<HelpdeskBase> GetNotificationDetailID(string helpdeskId)
         {
-            HelpdeskBase helpdeskBase = new HelpdeskBase();
+            HelpdeskBase helpdeskBase = null;
             HelpdeskDomain helpdeskDomain = new HelpdeskDomain();
             helpdeskDomain.HelpdeskRequestParam = new HelpdeskRequestParam();
             helpdeskDomain.HelpdeskRequestParam.ApplicationType = "M";
@@ -191,6 +191,11 @@ namespace MelteNo.HelpDesk
                             if (!string.IsNullOrEmpty(Preferences.Get("NotificationSRID", string.Empty)))
                             {
                                 notificationHelpdesk = await GetNotificationDetailID(Preferences.Get("NotificationSRID", string.Empty));
+                                if (notificationHelpdesk == null)
+                                {
+                                    Preferences.Set("NotificationSRID", string.Empty);
+                                    await LoadCalls(true, null);
+                                }
                             }
 
                             else if (Preferences.Get("IsFilterPreferenceSaved", string.Empty) == "Y")
@@ -289,9 +294,10 @@ namespace MelteNo.HelpDesk
                     ShowBusyIndicator(false);
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 ShowBusyIndicator(false);
+                await Global.CommonAlertAsync(ex.Message);
             }
             finally
             {
@@ -1016,7 +1022,7 @@ namespace MelteNo.HelpDesk
                     {
                         if (data.Messages.Any(c => c.Information == "N"))
                         {
-                            await Global.CommonAlertAsync(Global.ValidateErrorString(data.UserNotificationPreferenceDetail.Messages));
+                            await Global.CommonAlertAsync(Global.ValidateErrorString(data.Messages));
                         }
                         else if (data.UserNotificationPreferenceDetails?.Count > 0)
                         {
@@ -1231,7 +1237,7 @@ namespace MelteNo.HelpDesk
                         else
                         {
                             helpdeskData.MobileHelpdeskDetails.ForEach(c => c.IsLoadonDemand = false);
-                            if (HelpDeskCalls.Count >= 9)
+                            if (HelpDeskCalls.Count % 10 == 0)
                             {
                                 HelpDeskCalls.Add(new HelpdeskBase { IsLoadonDemand = true });
                             }
@@ -1338,7 +1344,7 @@ namespace MelteNo.HelpDesk
                                     }
 
                                 }
-                                IsCallsVisible = HelpDeskCalls.Count < 0 ? true : false;
+                                IsCallsVisible = HelpDeskCalls.Count <= 0 ? true : false;
                             }
                             else
                             {

@@ -78,9 +78,10 @@ namespace MelteNo.HelpDesk
                     ShowBusyIndicator(false);
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 ShowBusyIndicator(false);
+                await Global.CommonAlertAsync(ex.Message);
             }
         }
 
@@ -103,7 +104,7 @@ namespace MelteNo.HelpDesk
                 IsLocalAttachment = true,
                 FileBase64String = Convert.ToBase64String(File.ReadAllBytes(path)),
                 ContentLength = File.ReadAllBytes(path).Length,
-                ContentType = System.IO.Path.GetFileName(path),
+                ContentType = MimeTypes.GetMimeType(path),
                 RecordStatus = RecordStatus.Added,
                 FileType = System.IO.Path.GetExtension(path),
                 AttachmentType = "A",
@@ -639,7 +640,7 @@ namespace MelteNo.HelpDesk
                                             }
                                             else
                                             {
-                                                result = Resx.AppResources.ServiceRequestcreatedsuccess;
+                                                result = Success = Resx.AppResources.ServiceRequestcreatedsuccess;
                                             }
                                         }
                                         else
