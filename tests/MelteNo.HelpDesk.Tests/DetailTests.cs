@@ -65,7 +65,8 @@ namespace MelteNo.HelpDesk.Tests
         [Fact]
         public void DownloadedAttachmentIsSavedOnThePhoneAndOpenedWithTheServersBytes()
         {
-            var file = Store.Attachments.First(a => a.ResponseKey == null && a.FileName.EndsWith(".txt") && Store.Calls.Any(c => c.Key == a.HelpdeskKey && c.RequestUser.Code == "USER1"));
+            var file = Store.Attachments.First(a => a.ResponseKey == null && a.FileName.EndsWith(".txt") && Store.Calls.Any(c => c.Key == a.HelpdeskKey && c.RequestUser.Code == "USER1")
+                && Store.Attachments.Any(p => p.HelpdeskKey == a.HelpdeskKey && p.FileName.EndsWith(".png")));
             Open(Store.Calls.First(c => c.Key == file.HelpdeskKey).HelpdeskID);
 
             Assert.Contains($"[1] {file.FileName}", Phone.Do($"tap {AppResources.Attachments}", "show"));
@@ -73,6 +74,7 @@ namespace MelteNo.HelpDesk.Tests
             Assert.True(opened.Success);
             Assert.StartsWith(Phone.Device, opened.Groups[1].Value);
             Assert.Equal(file.AttachmentContent, File.ReadAllBytes(opened.Groups[1].Value));
+            Assert.Contains(".png (image/png)", Phone.Do("tap DownloadAttachment_Tapped 2"));
         }
     }
 }

@@ -129,7 +129,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
             {
                 string filename = System.IO.Path.GetFileName(source);
                 string Destinationpath = destination + "/";
-                if (System.IO.File.Exists(Destinationpath + filename))
+                if (System.IO.File.Exists(source) && System.IO.File.Exists(Destinationpath + filename) && System.IO.Path.GetFullPath(Destinationpath + filename) != System.IO.Path.GetFullPath(source))
                 {
                     System.IO.File.Delete(Destinationpath + filename);
                 }
@@ -137,8 +137,11 @@ namespace MelteNo.HelpDesk.Droid.Helper
                 if (!string.IsNullOrWhiteSpace(source) && System.IO.File.Exists(source))
                 {
                     destination = destination + System.IO.Path.GetFileName(source);
-                    System.IO.File.Copy(source, destination);
-                    System.IO.File.Delete(source);
+                    if (System.IO.Path.GetFullPath(destination) != System.IO.Path.GetFullPath(source))
+                    {
+                        System.IO.File.Copy(source, destination);
+                        System.IO.File.Delete(source);
+                    }
                 }
                 return destination;
             }
@@ -220,7 +223,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
                 else if (url.Contains(".wav") || url.Contains(".mp3"))
                 {
                     // Audio file
-                    intent.SetDataAndType(uri, "audio/x-wav");
+                    intent.SetDataAndType(uri, url.Contains(".mp3") ? "audio/mpeg" : "audio/x-wav");
                 }
                 else if (url.Contains(".gif"))
                 {
@@ -230,7 +233,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
                 else if (url.Contains(".jpg") || url.Contains(".jpeg") || url.Contains(".png") || url.Contains(".bmp"))
                 {
                     // Image file
-                    intent.SetDataAndType(uri, "image/jpeg");
+                    intent.SetDataAndType(uri, url.Contains(".png") ? "image/png" : url.Contains(".bmp") ? "image/bmp" : "image/jpeg");
                 }
                 else if (url.Contains(".txt"))
                 {
@@ -257,6 +260,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
             }
             catch (Exception e)
             {
+                Global.CommonAlertAsync(e.Message);
             }
         }
 
@@ -354,6 +358,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
             }
             catch (Exception)
             {
+                Global.CommonAlertAsync(message);
             }
         }
 
