@@ -129,7 +129,8 @@ namespace MelteNo.HelpDesk.Droid.Helper
             {
                 string filename = System.IO.Path.GetFileName(source);
                 string Destinationpath = destination + "/";
-                if (System.IO.File.Exists(source) && System.IO.File.Exists(Destinationpath + filename) && System.IO.Path.GetFullPath(Destinationpath + filename) != System.IO.Path.GetFullPath(source))
+                bool isOtherFile = System.IO.File.Exists(source) && System.IO.Path.GetFullPath(Destinationpath + filename) != System.IO.Path.GetFullPath(source);
+                if (isOtherFile && System.IO.File.Exists(Destinationpath + filename))
                 {
                     System.IO.File.Delete(Destinationpath + filename);
                 }
@@ -137,7 +138,7 @@ namespace MelteNo.HelpDesk.Droid.Helper
                 if (!string.IsNullOrWhiteSpace(source) && System.IO.File.Exists(source))
                 {
                     destination = destination + System.IO.Path.GetFileName(source);
-                    if (System.IO.Path.GetFullPath(destination) != System.IO.Path.GetFullPath(source))
+                    if (isOtherFile)
                     {
                         System.IO.File.Copy(source, destination);
                         System.IO.File.Delete(source);
